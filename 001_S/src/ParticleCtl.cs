@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class ParticleCtl : MonoBehaviour {
+    public ParticleSystem parSys { get { return GetComponent<ParticleSystem>(); } }
+    void Start() {
+    }
+
+    void Update() {
+        if (!parSys.isPlaying) {
+            Destroy(gameObject);
+        }
+    }
+
+    public static ParticleCtl Create(string particleName, Vector3 position, Vector3 angle) {
+        ParticleCtl ctl = Game.Instantiate(Game.EObj(particleName));
+        ctl.transform.position = position;
+        ctl.transform.localEulerAngles = angle;
+        ctl.parSys.Play();
+        return ctl;
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace S.Serialize
+{
+	public class SerializeResObjectInfo : SerializeBase
+	{
+		public string path;
+		public string typeName;
+
+		public SerializeResObjectInfo()
+		{
+
+		}
+		public SerializeResObjectInfo(Object obj)
+		{
+			this.typeName = obj.GetType().FullName;
+			this.path = SerializeHelp.GetResObjectRelativePath(obj);
+		}
+		public T ReadValue<T>() where T : UnityEngine.Object
+		{
+			Object obj = SerializeHelp.GetResObject(path, typeName);
+			return obj as T;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[ExecuteInEditMode]
+public class TextHeightBind : MonoBehaviour
+{
+    public Text text;
+    private RectTransform rectTransfrom;
+    public float height = 8;
+    public bool topOffset = true;
+
+    private void Awake()
+    {
+        this.rectTransfrom = base.GetComponent<RectTransform>();
+    }
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+        if (this.text != null)
+        {
+            var heightDic = this.text.preferredHeight;
+
+            rectTransfrom.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, topOffset ? -heightDic - height : 0, heightDic + height + height);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace S.Item
+{
+    public class Ornament : Equip
+    {
+        protected override void OnStart()
+        {
+            base.OnStart();
+            tag += " Ornament";
+        }
+    }
+}
