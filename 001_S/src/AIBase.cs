@@ -63,6 +63,16 @@ public class AIBase : CharaCallBase {
         }
     }
 
+    /// <summary>
+    /// 角色销毁时回收,将AI对象移出网络ID表
+    /// </summary>
+    public void Recovery() {
+        object obj;
+        if (NetWorkIDManager.objList.TryGetValue(netID, out obj) && obj == constructorObj) {
+            NetWorkIDManager.objList.Remove(netID);
+        }
+    }
+
     public CharaCtl recentTeammates {
         get {
             if (constructorObj == null) {

@@ -28,7 +28,7 @@ public class AudioCtl : MonoBehaviour
         // 0.5 gives 0.6.
         volume *= GameManager.seRate;
         volume *= 4;//由于原本的音频音量太小所以进行额外的调整，能不改尽量不要改，
-        var audioCtl = Game.Instantiate(Game.SObj("AudioObj"));
+        var audioCtl = Game.Instantiate<AudioCtl>(Game.SObj("AudioObj"));
         GameManager.SetObjParent(audioCtl, false);
         audioCtl.transform.position = position;
         audioCtl.audioSource.volume = volume;

@@ -547,7 +547,7 @@ public class BattlePanelCtl : PanelCtl
     {
         // Without a parent, the panel attaches to the UI root.
         if (parent == null) parent = GameManager.UIRootPanelCtl;
-        var battlePanelCtl = Game.Instantiate(Game.UIObj("BattlePanel"));
+        var battlePanelCtl = Game.Instantiate<BattlePanelCtl>(Game.UIObj("BattlePanel"));
         battlePanelCtl.BaseSet(parent, eventInfo);
         return battlePanelCtl;
     }

@@ -22,7 +22,7 @@ public class BullectCtl : MonoBehaviour {
 
     public static BullectCtl Create(Vector3 pos,Vector3 aim)
     {
-        var bullectCtl = Game.Instantiate(Game.CObj("Bullect"));
+        var bullectCtl = Game.Instantiate<BullectCtl>(Game.CObj("Bullect"));
         GameManager.SetObjParent(bullectCtl,false);
         bullectCtl.transform.position = pos;
         bullectCtl.aimMove.Aim(aim, false, true);

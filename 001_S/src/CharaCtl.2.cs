@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.IO;
-using S.CombatFormula;
 
 /// <summary>
 /// 角色控制器
@@ -860,6 +859,11 @@ public partial class CharaCtl : NetWorkBehavior
         Pa,//黑铁之心
         Invincible,//无敌状态
         Nothing,//硬直无敌
+        None = Nomal,
+        SuperArmor = Pa,
+        Root = Pa,//使用物品等动作中,受伤但不被打断
+        NonMove = Pa,
+        Special = Pa,
     }
     #endregion
 

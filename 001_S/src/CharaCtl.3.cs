@@ -1,7 +1,6 @@
 using UnityEngine;
 using S.Serialize;
 using System.Collections.Generic;
-using S.CombatFormula;
 using System;
 
 public partial class CharaCtl

@@ -5,7 +5,6 @@
  * methods instantiate a named effect under a parent. The collision-box methods hook the animation
  * player so that an animation event builds a ColliderCtl at a mirrored position.
  */
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -127,7 +127,7 @@ public class EventInfo
     /// 获取参数
     /// </summary>
     /// <param name="check">类型检察</param>
-    public T GetParams<T>(int index, bool check = true)
+    public T GetParams<T>(int index = 0, bool check = true)
     {
         var value = FirstAtObject(index, objList);
         if (check)

@@ -3,8 +3,6 @@
  * component on the same object.
  */
 using UnityEngine;
-using DG;
-using DG.Tweening;
 using UnityEngine.UI;
 
 public class FPSLabel : MonoBehaviour

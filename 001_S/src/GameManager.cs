@@ -146,7 +146,7 @@ public class GameManager : NetSeniorSender
                             if (kv.Length > 1)
                             {
                                 info.key = kv[0];
-                                info.value = kv[1];
+                                info.value = kv[1].TrimEnd('\r');
                                 kvInfoDic[info.key] = info;
                                 kvInfoList.Add(info);
                             }
@@ -478,7 +478,10 @@ public class GameManager : NetSeniorSender
         set;
     }
 
-    public static IPEndPoint serverEndPoint;
+    /// <summary>
+    /// 服务器地址 (a setting: runs and tests point it at 127.0.0.1 and a free port)
+    /// </summary>
+    public static IPEndPoint serverEndPoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 25225);
     public static float localRate;
     /// <summary>
     /// 服务器IP信息
@@ -537,6 +540,10 @@ public class GameManager : NetSeniorSender
             }
         }
         #endregion
+        if (resDic.Count == 0)
+        {
+            eventInfo.Invoke();
+        }
         #region 加载筛选出来的资源
         for (int i = 0; i < aimResKeyInfoList.Count; i++)
         {
@@ -920,7 +927,7 @@ public class GameManager : NetSeniorSender
     public void LoadHotUpdateDll()
     {
         Debug.Log("读取热更的Dll程序集...");
-        string[] files = Directory.GetFiles(Game.persistentDataPath + "\\Dll", "*.dll");
+        string[] files = Directory.GetFiles(Game.persistentDataPath + "/Dll", "*.dll");
         for (int i = 0; i < files.Length; i++)
         {
             Assembly ass = Assembly.LoadFile(files[i]);
@@ -954,7 +961,7 @@ public class GameManager : NetSeniorSender
     public void LoadMultiLanguagePack()
     {
         Debug.Log("载入多语言包...");
-        string[] multiFolder = Directory.GetDirectories(Game.persistentDataPath + "\\Save" + "\\Multi Language Pack");
+        string[] multiFolder = Directory.GetDirectories(Game.persistentDataPath + "/Save" + "/Multi Language Pack");
         for (int i = 0; i < multiFolder.Length; i++)
         {
             string name = GameHelp.GetDirectoryName(multiFolder[i]);
@@ -1051,7 +1058,6 @@ public class GameManager : NetSeniorSender
             _instance = this;
         }
 
-        serverEndPoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 25225);
         udpCommunicator = gameObject.AddComponent<UdpCommunicator>();
         client = gameObject.AddComponent<TcpCommunicator>();
         server = gameObject.AddComponent<TcpCommunicator>();

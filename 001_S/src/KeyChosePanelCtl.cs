@@ -1,6 +1,6 @@
 /*
- * A panel created through the base generic Create; Return passes the stored keyCode to the base
- * Return overload.
+ * A panel created through the base generic Create; it takes the first key pressed while it is
+ * open and Return passes that keyCode to the base Return overload.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,6 +14,19 @@ public class KeyChosePanelCtl : PanelCtl
     public override void OnAwake()
     {
         
+    }
+
+    void Update()
+    {
+        foreach (KeyCode k in System.Enum.GetValues(typeof(KeyCode)))
+        {
+            if (Input.GetKeyDown(k))
+            {
+                keyCode = k;
+                Return();
+                return;
+            }
+        }
     }
 
     public void Return()

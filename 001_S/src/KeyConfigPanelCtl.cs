@@ -115,9 +115,12 @@ public class KeyConfigPanelCtl : PanelCtl
 
     public void Default()
     {
+        var keyList = Player1keyList;
+        Player1keyList = new List<KeyInfo>();
         LoadKeyConfigList(true, true);
 
         ReLoadKeyBtnCfgCtlList();
+        Player1keyList = keyList;
     }
 
     public struct KeyInfo

@@ -181,7 +181,7 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler, IPointe
     public MapNodeCtl.Info info;
     public int index;
     public int depth { get; set; }
-    public Point id;
+    public Polygon2D.Point id;
 
     RectTransform rectTrs;
 
@@ -788,7 +788,7 @@ public partial class MapNodeCtl
             {
                 Game.PlaySound("Drop", "wav", transform.position, 0.3f, 1.2f);
                 EffectCtl.Create(transform.position, "ParSys/Dust");
-            }), "effect");
+            }, "effect"));
         });
     }
     public void CreateTreasureRoom()

@@ -14,7 +14,7 @@ public class MapPanelCtl : PanelCtl
     public RectTransform enemyInfoRoot { get; set; }
 
 
-    List<Point> surplusIdList = new List<Point>();
+    List<Polygon2D.Point> surplusIdList = new List<Polygon2D.Point>();
     public List<MapNodeCtl> nodeList = new List<MapNodeCtl>();
     public List<MapNodeCtl.Info> nodeInfoList = new List<MapNodeCtl.Info>();
     public Text text { get; set; }

@@ -19,13 +19,16 @@ public class NetEventControler : MonoBehaviour
     }
     public static void CreateEventInfo (EventInfo eventInfo)
     {
-        eventManger.AddEvent ( eventInfo );
+        lock ( eventManger ) eventManger.AddEvent ( eventInfo );
     }
 
     void Update ()
     {
         NetDelegateEventManager.CheckExecuteEvent ();
-        eventManger.EventInvoke ();
-        eventManger.Clear ();
+        lock ( eventManger )
+        {
+            eventManger.EventInvoke ();
+            eventManger.Clear ();
+        }
     }
 }

@@ -11,7 +11,7 @@ public class NumLabelCtl : MonoScriptBase
     }
 
     UIBindCtl uiBindCtl;
-    Gradient gradient;
+    UnityEngine.UI.Gradient gradient;
 
     public Text text { get; set; }
 
@@ -27,7 +27,7 @@ public class NumLabelCtl : MonoScriptBase
     public override void OnAwake()
     {
         this.uiBindCtl = base.GetComponent<UIBindCtl>();
-        this.gradient = base.GetComponent<Gradient>();
+        this.gradient = base.GetComponent<UnityEngine.UI.Gradient>();
         this.outlineList = new List<Outline>(base.GetComponents<Outline>());
         this.text = base.GetComponent<Text>();
     }

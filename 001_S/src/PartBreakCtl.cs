@@ -33,7 +33,7 @@ public class PartBreakCtl : MonoBehaviour {
     }
 
     public static PartBreakCtl Create(Vector3 position, Sprite sprite) {
-        PartBreakCtl ctl = Game.Instantiate(Game.SObj("PartBreak"));
+        PartBreakCtl ctl = Game.Instantiate<PartBreakCtl>(Game.SObj("PartBreak"));
         ctl.spriteRenderer.sprite = sprite;
         GameManager.SetObjParent(ctl);
         ctl.transform.position = position;

@@ -12,7 +12,7 @@ public class ParticleCtl : MonoBehaviour {
     }
 
     public static ParticleCtl Create(string particleName, Vector3 position, Vector3 angle) {
-        ParticleCtl ctl = Game.Instantiate(Game.EObj(particleName));
+        ParticleCtl ctl = Game.Instantiate<ParticleCtl>(Game.EObj(particleName));
         ctl.transform.position = position;
         ctl.transform.localEulerAngles = angle;
         ctl.parSys.Play();

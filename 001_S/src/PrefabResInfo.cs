@@ -78,7 +78,7 @@ public class PrefabResInfo : SerializeBase
 
                 if (resPath != string.Empty)
                 {               
-                    type = obj.GetType();
+                    this.type = type = obj.GetType();
 
                     if (type == typeof(Sprite))
                     {

@@ -26,7 +26,7 @@ public class PublicEffectObjEventCtl : MonoBehaviour {
     }
 
     public static PublicEffectObjEventCtl Create(string objName) {
-        PublicEffectObjEventCtl obj = Game.Instantiate(Game.EObj(objName));
+        PublicEffectObjEventCtl obj = Game.Instantiate<PublicEffectObjEventCtl>(Game.EObj(objName));
         obj.name = objName;
         return obj;
     }

@@ -88,7 +88,7 @@ public class SceneCtl : NetWorkBehavior {
         string sceneName = info.Next<string>();
         int sceneID = info.Next<int>();
 
-        SceneCtl ctl = Game.Instantiate(Game.SceneObj("Scene/" + sceneName));
+        SceneCtl ctl = Game.Instantiate<SceneCtl>(Game.SceneObj("Scene/" + sceneName));
         GameManager.SetObjParent(ctl);
         NetWorkIDManager.SetIDObject(sceneID, ctl);
 

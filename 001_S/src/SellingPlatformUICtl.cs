@@ -12,7 +12,7 @@ public class SellingPlatformUICtl : MonoBehaviour {
     }
 
     public static SellingPlatformUICtl Create(ItemCtl itemCtl) {
-        SellingPlatformUICtl ctl = Game.Instantiate(Game.UIObj("SellingPlatformUI"));
+        SellingPlatformUICtl ctl = Game.Instantiate<SellingPlatformUICtl>(Game.UIObj("SellingPlatformUI"));
         ctl.uiBindCtl.bindTransform = itemCtl.transform;
         ctl.text.text = itemCtl.itemBase.gold.ToString();
         GameManager.SetUIParent(ctl);

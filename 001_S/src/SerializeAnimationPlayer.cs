@@ -292,7 +292,7 @@ public class SerializeAnimationPlayer : MonoScriptBase
     {
         var clip = this.FindClipWithName(name);
         var time = frame / clip.frameRate;
-        this.Play(clip, time);        
+        this.PlayWithRealTime(clip, time);        
     }  
 
     public bool isEndPlay

@@ -93,7 +93,8 @@ public class SerializeEventTrigger : BaseCtl
                                 arr = new object[] { id };
                         }
                     }
-                    func.Invoke(v.scrpit, arr);
+                    if (v.func != null) v.func.DynamicInvoke(arr);
+                    else func.Invoke(v.scrpit, arr);
                 }
             }
         }

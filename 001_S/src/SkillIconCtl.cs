@@ -31,7 +31,7 @@ public class SkillIconCtl : MonoBehaviour, IPointerClickHandler, IPointerDownHan
     }
 
     public static void Create(BattlePanelCtl panetCtl) {
-        SkillIconCtl ctl = Game.Instantiate(Game.UIObj("SkillIcon"));
+        SkillIconCtl ctl = Game.Instantiate<SkillIconCtl>(Game.UIObj("SkillIcon"));
         ctl.panetCtl = panetCtl;
         GameHelp.SetAbsParent(ctl.transform, panetCtl.skillIconRoot.transform);
     }

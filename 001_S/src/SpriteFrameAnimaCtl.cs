@@ -76,7 +76,7 @@ public class SpriteFrameAnimaCtl : MonoBehaviour
                     step = 0;
                     if (onEndEvent != null)
                     {
-                        onEndEvent();
+                        onEndEvent.Invoke();
                     }
                     if (endToDestroy)
                     {

@@ -9,6 +9,7 @@
 using S.Net;
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Members are cast to int as the message ID and cast back on receipt, so both peers need the same
@@ -17,7 +18,8 @@ using UnityEngine;
 public enum NMI
 {
     Say,
-    File
+    File,
+    NetCall
 }
 public class UdpTest : MonoBehaviour, UdpPackInterFace
 {

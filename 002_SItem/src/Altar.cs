@@ -38,7 +38,7 @@ namespace S.Item
             charaCtl.aniPlayer.speed = 1;
             charaCtl.aniPlayer.AddEvent(new EventInfo(new GeneralEvent((e) =>
             {
-                var par = EffectCtl.Create(charaCtl.indicatorTrs, Vector3.zero, "ParSys/BleedyAggregate").OrderBind(charaCtl.order);
+                EffectCtl.Create(charaCtl.indicatorTrs, Vector3.zero, "ParSys/BleedyAggregate").OrderBind(charaCtl.order);
                 charaCtl.aniPlayer.speedRate = 0.65f;
             }), "effect"));
             charaCtl.aniPlayer.AddEvent(new EventInfo(new GeneralEvent((e) =>

@@ -1,4 +1,3 @@
-using S.Attribute;
 using System.Collections.Generic;
 using UnityEngine;
 

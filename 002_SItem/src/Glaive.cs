@@ -1,4 +1,3 @@
-using S.Attribute;
 using UnityEngine;
 
 namespace S.Item

@@ -1,4 +1,3 @@
-using DataControl;
 using System.Collections.Generic;
 using UnityEngine;
 

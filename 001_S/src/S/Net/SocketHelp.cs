@@ -28,6 +28,10 @@ namespace S.Net
         static System.Random random = new System.Random ();
 
         public static int bufferSize = 1024;
+        /// <summary>
+        /// 通信器绑定的本地地址 (runs and tests set IPAddress.Loopback)
+        /// </summary>
+        public static IPAddress bindAddress = IPAddress.Any;
 
         /// <summary>
         /// Caches IsLocalIP results, including false ones, by address text. It is never cleared, so
@@ -580,9 +584,9 @@ namespace S.Net
         public MsgPack(long recallID, PublicObjectMsg msgBase)
         {
             var data = msgBase.GetBytes ();
-            // Adds 16 bytes to the length to match the frame header. Because dataState is false,
-            // obj stays null even though msgBase was given.
+            // Adds 16 bytes to the length to match the frame header; obj is the given msgBase.
             SetValue ( recallID, msgBase.msgID,data.Length+16, data, false);
+            obj = msgBase;
         }
 
         public T ToObject<T>()

@@ -180,13 +180,20 @@ public class TcpCommunicator : PoolBase
             return;
         this.tcpPackInterFace = tcpPackInterFace;
         this.port = port;
+        NetEventControler.Check();
         try
         {
 
             tcpClient = new TcpClient();
             //连接到服务器
             tcpClient.BeginConnect(ip, port, ConnectCallBack => {
-                tcpClient.EndConnect(ConnectCallBack);
+                try { tcpClient.EndConnect(ConnectCallBack); }
+                catch (Exception ex)
+                {
+                    Msg.Log("TCP 连接服务器失败:" + ip + ":" + port + "\n" + ex.Message);
+                    Close();
+                    return;
+                }
                 ClientInfo clientInfo = new ClientInfo(tcpClient.Client);
                 Add(clientInfo);
                 startingState = true;
@@ -225,9 +232,10 @@ public class TcpCommunicator : PoolBase
             return;
         this.tcpPackInterFace = tcpPackInterFace;
         this.port = port;
+        NetEventControler.Check();
         try
         {
-            tcpListener = new TcpListener(IPAddress.Any, port);
+            tcpListener = new TcpListener(SocketHelp.bindAddress, port);
             //接受到的请求队列
             tcpListener.Start(maxCustomLimit);
 

@@ -165,7 +165,7 @@ public class UdpCommunicator : PoolBase
         {
             try
             {
-                udpClient = new UdpClient(uniquePort);
+                udpClient = new UdpClient(new IPEndPoint(SocketHelp.bindAddress, uniquePort));
                 udpClient.EnableBroadcast = true;
                 break;
             }
@@ -176,7 +176,8 @@ public class UdpCommunicator : PoolBase
           
             
         }
-
+        this.port = uniquePort;
+        NetEventControler.Check();
         WillStart();
         startingState = true;
         checkTimeOutSendCoroutine = StartCoroutine(ThreadCheckTimeOutSend());
@@ -215,7 +216,7 @@ public class UdpCommunicator : PoolBase
                 {
                     BufferMsgPack pack = recevieBufferMsgPackDic.At(i);
                     TimeSpan timeSpan = System.DateTime.Now - pack.awaitTimer;
-                    if (timeSpan.Seconds >= BufferMsgPack.awaitTimeOut)
+                    if (timeSpan.TotalSeconds >= BufferMsgPack.awaitTimeOut)
                     {
                         recevieBufferMsgPackDic.RemoveAt(i);
                         i--;
@@ -234,7 +235,7 @@ public class UdpCommunicator : PoolBase
                         if (pack.WasSendEnd)
                         {
                             TimeSpan timeSpan = DateTime.Now - pack.awaitTimer;
-                            if (timeSpan.Seconds >= BufferMsgPack.awaitTimeOut)
+                            if (timeSpan.TotalSeconds >= BufferMsgPack.awaitTimeOut)
                             {
                                 //为发送成功的包进行重新发送 不安全传输消息则直接取消发送包
                                 if (pack.safe)
@@ -285,23 +286,11 @@ public class UdpCommunicator : PoolBase
             {
                 //当前获取到的端点的信息也会被正确的挂载到这个端点上
                 IPEndPoint innerEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                if (whiteList.Count > 0)
-                {
-                    string ip = innerEndPoint.Address.ToString();
-                    if (!whiteList.Contains(ip))
-                    {
-                        udpClient.EndReceive(ReceiveCallBack, ref innerEndPoint);
-                        if (startingState)
-                        {
-                            //继续接收
-                            UdpBeginReceive();
-                        }
-                        return;
-                    }
-                }
                 try
                 {
                     byte[] buffer = udpClient.EndReceive(ReceiveCallBack, ref innerEndPoint);
+                    if (whiteList.Count > 0 && !whiteList.Contains(innerEndPoint.Address.ToString()))
+                        return;//不在白名单: finally 继续接收
                     if (msgLog)
                     {
                         Msg.Log("收到数据报："+buffer.Length);
@@ -424,6 +413,7 @@ public class UdpCommunicator : PoolBase
                                     if (recevieBufferMsgPackDic.ContainsKey(bufferMsgData.timeStamp))
                                     {
                                         BufferMsgPack bmp = recevieBufferMsgPackDic[bufferMsgData.timeStamp];
+                                        bmp.awaitTimer = System.DateTime.Now;
                                         bmp.AddBuffer(bufferMsgData.buffer);
                                         //发送：数据包接受确认
                                         UdpMsgSend(pack.recallID, EUM.BufferMsgDataRecal, bmp);
@@ -502,7 +492,7 @@ public class UdpCommunicator : PoolBase
     public void UdpSend(PublicObjectMsg obj, IPInfo ipInfo, long recallID, bool safe = true)
     {
 
-        UdpSendTo(obj, ipInfo.ipEndPoint, recallID, safe, true);
+        UdpSendTo(obj, ipInfo.ipEndPoint, recallID, true, safe);
     }
 
     /// <summary>

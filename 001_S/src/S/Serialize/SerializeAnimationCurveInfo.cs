@@ -109,9 +109,9 @@ namespace S.Serialize
 		{
 			if (sptMode)
 			{
-				for (int i = 0; i < keys.Count; i++)
+				for (int i = keys.Count - 1; i >= 0; i--)
 				{
-					if (keys[i].time > timer)
+					if (keys[i].time <= timer)
 					{
 						Sprite spt = null;
 						if (sptDic.TryGetValue(keys[i].path, out spt))

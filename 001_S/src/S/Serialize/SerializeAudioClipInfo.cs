@@ -77,7 +77,7 @@ namespace S.Serialize
 				}
 			}
 			float length2=maxValue-minValue;
-			float add=length2/255;			 
+			float add=length2/254;			 
 			for(int i=0;i<255;i++)
 			{
 				float value=minValue+add*i;

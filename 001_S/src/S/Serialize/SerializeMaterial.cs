@@ -84,7 +84,7 @@ namespace S.Serialize
 			AddPropertyFloat(material,"_Uvx");
 			AddPropertyFloat(material,"_Uvy");
 			AddPropertyTex(material,"_FrontTex");
-			AddPropertyTex(material,"_BackTex ");
+			AddPropertyTex(material,"_BackTex");
 			AddPropertyTex(material,"_LeftTex");
 			AddPropertyTex(material,"_RightTex");
 			AddPropertyTex(material,"_UpTex");

@@ -71,13 +71,14 @@ namespace S.Serialize
 			min=bounds.min;
 			size=bounds.size;
 		}
-		public void ReadValue(Bounds bounds)
+		public Bounds ReadValue(Bounds bounds)
 		{
 			bounds.center=center;
 			bounds.extents=extents;
 			bounds.max=max;
 			bounds.min=min;
 			bounds.size=size;
+			return bounds;
 		}
 		
 
@@ -146,7 +147,7 @@ namespace S.Serialize
 			{
 				Debug.Log(bounds);
 			}
-			bounds.ReadValue(mesh.bounds);
+			mesh.bounds=bounds.ReadValue(mesh.bounds);
 			List<BoneWeight> weightList=new List<BoneWeight>();
 			for(int i=0;i<boneWeights.Length;i++)
 			{

@@ -22,7 +22,7 @@ namespace S.Serialize
 		public Rect[] uvTiles;
 		public float velocityScale;
 		/// <summary>
-		/// SerializeBase.Serialize writes only the name of the object for this field, not the
+		/// SerializeBase.GetBytes writes only the registry path of the object for this field, not the
 		/// material's contents.
 		/// </summary>
 		public Material sharedMaterial;
@@ -31,7 +31,7 @@ namespace S.Serialize
 
 		}
 		/// <summary>
-		/// Fills the fields from bytes produced by Serialize through SerializeBase.LoadField.
+		/// Fills the fields from bytes produced by SerializeBase.GetBytes.
 		/// </summary>
 		public SerializeParticleRendererInfo(List<byte> byteList):base(byteList)
 		{

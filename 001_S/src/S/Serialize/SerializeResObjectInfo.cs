@@ -18,7 +18,7 @@ namespace S.Serialize
 		}
 		public T ReadValue<T>() where T : UnityEngine.Object
 		{
-			Object obj = SerializeHelp.GetResObject(path, typeName);
+			Object obj = SerializeHelp.GetResObject(path, typeName) as Object;
 			return obj as T;
 		}
 	}
