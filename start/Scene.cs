@@ -2,6 +2,7 @@
  * The scene the Unity player would load: the main camera, the GameManager object with the UI and
  * world roots that GameManager.Awake looks up, and the loading panel. Build points the engine
  * stand-in at the data folder as a player build and wakes the GameManager; Frame runs one frame.
+ * The loading panel belongs to the scene, so its view is read here, not by the game's loading.
  */
 using System.IO;
 using System.Threading;

@@ -136,7 +136,9 @@ public class NetTests : IDisposable
         // faceRate's setter calls Invoke(NetFaceRate, value), which reads the value through ArgsInfo.
         chara.faceRate = 1;
         Assert.True(go.transform.localScale.x < 0);
-        chara.faceRate = -1;
+        // A call received over TCP runs the method found by LoadAssembly on the object registered under the sent ID.
+        var call = new PublicObjectMsg((int)NMI.NetCall, "CharaCtl.NetFaceRate", id, -1);
+        go.AddComponent<NetSeniorSender>().GetTcpPackage(new MsgPack(0, call), null, null);
         Assert.True(go.transform.localScale.x > 0);
     }
 

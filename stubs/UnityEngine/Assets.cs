@@ -48,13 +48,15 @@ namespace UnityEngine
     /// <summary>One prefab file in the stand-in's JSON prefab format; mainAsset is its template GameObject, outside the scene.</summary>
     public sealed class AssetBundle : Object
     {
-        [NonSerialized] GameObject m_Main;
+        [NonSerialized] Object m_Main;
         public Object mainAsset => m_Main;
 
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
             try
             {
+                if (binary.Length > 44 && binary[0] == 'R' && binary[1] == 'I' && binary[2] == 'F' && binary[3] == 'F')
+                    return new AssetBundle { m_Main = ReadWav(binary) };
                 int bom = binary.Length >= 3 && binary[0] == 0xEF && binary[1] == 0xBB && binary[2] == 0xBF ? 3 : 0;
                 using var doc = JsonDocument.Parse(binary.AsMemory(bom), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
                 var main = Prefab.Build(doc.RootElement);
@@ -66,10 +68,24 @@ namespace UnityEngine
                 return null;
             }
         }
+        /// <summary>
+        /// A sound asset is a plain 16-bit PCM WAV file: its samples become the clip's.
+        /// </summary>
+        static AudioClip ReadWav(byte[] b)
+        {
+            int channels = BitConverter.ToInt16(b, 22), frequency = BitConverter.ToInt32(b, 24), p = 12;
+            while (p + 8 <= b.Length && !(b[p] == 'd' && b[p + 1] == 'a' && b[p + 2] == 't' && b[p + 3] == 'a')) p += 8 + BitConverter.ToInt32(b, p + 4);
+            int count = Math.Min(BitConverter.ToInt32(b, p + 4), b.Length - p - 8) / 2;
+            var data = new float[count];
+            for (int i = 0; i < count; i++) data[i] = BitConverter.ToInt16(b, p + 8 + i * 2) / 32768f;
+            var clip = AudioClip.Create("", count / channels, channels, frequency, false);
+            clip.SetData(data, 0);
+            return clip;
+        }
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
         public void Unload(bool unloadAllLoadedObjects)
         {
-            if (unloadAllLoadedObjects) EngineLoop.DestroyNow(m_Main);
+            if (unloadAllLoadedObjects && m_Main is GameObject main) EngineLoop.DestroyNow(main);
             m_destroyed = true;
         }
     }

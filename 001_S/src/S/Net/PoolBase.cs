@@ -34,7 +34,8 @@ namespace S.Net
 
         protected void WillDestroy()
         {
-            idPool.RecoveryID(poolID);
+            // Only an ID that WillStart took goes back: a pool never started holds none.
+            if (poolID != 0) idPool.RecoveryID(poolID);
         }
 
     }
