@@ -30,6 +30,7 @@ public static class Scene
         camera.AddComponent<Camera>();
         camera.AddComponent<AudioListener>();
         camera.AddComponent<AimMove>();
+        camera.AddComponent<Skybox>();
         camera.AddComponent<CameraLockCtl>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
 

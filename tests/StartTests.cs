@@ -18,7 +18,7 @@ public class StartTests : IDisposable
     /// <summary>
     /// A copy of the data folder that the build puts beside the program (and beside the tests).
     /// </summary>
-    static string NewData()
+    internal static string NewData()
     {
         string src = AppContext.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
@@ -34,7 +34,7 @@ public class StartTests : IDisposable
     /// <summary>
     /// Starts as a new process would: the key names are registered anew.
     /// </summary>
-    static void Boot(string dir, int frames = 120)
+    internal static void Boot(string dir, int frames = 120)
     {
         EngineLoop.Reset();
         KeySetting.nameEnumDic.Clear();
@@ -42,7 +42,7 @@ public class StartTests : IDisposable
         Run("frames " + frames);
     }
 
-    static void Run(params string[] lines)
+    internal static void Run(params string[] lines)
     {
         foreach (var line in lines) Commands.Run(line);
     }

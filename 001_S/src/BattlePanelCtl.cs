@@ -124,6 +124,7 @@ public class BattlePanelCtl : PanelCtl
         {
             Destroy(item.gameObject);
         }
+        if (enemyUICtl != null) Destroy(enemyUICtl.gameObject);
         GameManager.ClearAllTask();
         Destroy(gameObject);
     }

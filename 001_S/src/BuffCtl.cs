@@ -59,11 +59,10 @@ public class BuffCtl : MonoBehaviour {
                 
                 int oldLevel = builded.level;
                 builded.level = newLevel;
-                builded.lifeTime = (oldLevel * builded.lifeTime + level * lifeTime) / newLevel;
-                
                 if (builded.gain == false) {
-                    builded.lifeTime *= charaCtl.info.ctlRate;
+                    lifeTime *= charaCtl.info.ctlRate;
                 }
+                builded.lifeTime = (oldLevel * builded.lifeTime + level * lifeTime) / newLevel;
 
                 if(builded.buffBase != null) {
                     builded.buffBase.CallChangeLevel();

@@ -644,7 +644,7 @@ public partial class CharaCtl : NetWorkBehavior
             {
                 if (shieldEquip != null && itemCtl != null)
                 {
-                    CreateLastEquip(itemCtl, shieldEquip);
+                    RemoveEquipInfo(itemCtl, equipList.IndexOf(shieldEquip));
                 }
                 equipInfo.partName = "Shield";
                 ornamentList.Add(equipInfo);
@@ -656,7 +656,7 @@ public partial class CharaCtl : NetWorkBehavior
             {
                 if (clothEquip != null && itemCtl != null)
                 {
-                    CreateLastEquip(itemCtl, clothEquip);
+                    RemoveEquipInfo(itemCtl, equipList.IndexOf(clothEquip));
                 }
                 equipInfo.partName = "Cloth";
                 ornamentList.Add(equipInfo);

@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 角色基本信息
 /// </summary>
+[System.Serializable]
 public class CharaInfo : InfoBase
 {
 	/// <summary>

@@ -98,8 +98,8 @@ public class FluidTriggerCtl : MonoBehaviour
         GameHelp.SetAbsParent(_fluidTriggerCtl.transform, GameManager.objRoot);
         _fluidTriggerCtl.transform.position = position;
         _fluidTriggerCtl.triggerEvent = triggerEvent;
-        if(MapNodeCtl.lastMapNode != null)
-            MapNodeCtl.lastMapNode.allObjList.Add(_fluidTriggerCtl.gameObject);
+        if(MapNodeCtl.preMapNode != null)
+            MapNodeCtl.preMapNode.allObjList.Add(_fluidTriggerCtl.gameObject);
         _fluidTriggerCtl.transform.localScale = Vector3.one * size;
         _fluidTriggerCtl.sleepTime = 1.0f;
         // An x of 270 lays the sprite flat, and the random z varies how it looks.

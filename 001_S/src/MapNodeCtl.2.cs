@@ -148,7 +148,7 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler, IPointe
             }
             else
             {
-                enemyStrList = SelectCharaList(maxPoint,pool,ref disCount);
+                enemyStrList = SelectCharaList(maxPoint,pool,ref this.disCount);
             }
 
             RenewInfoList();

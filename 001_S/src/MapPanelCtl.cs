@@ -59,6 +59,8 @@ public class MapPanelCtl : PanelCtl
         scene = 0;
         maxScene = 3;
         floor = 1f;
+        NodePointCtl.ctlList.Clear();
+        NodePointCtl.preIndex = 0;
 
         foreach (var item in MapNodeCtl.pubAllObjList)
         {
@@ -581,6 +583,7 @@ public class ObjectPool<T>
             if (action(info.obj))
             {
                 orgList.Remove(info);
+                list.Remove(info);
                 i--;
             }
         }

@@ -95,10 +95,6 @@ public class SceneCtl : NetWorkBehavior {
         ctl.name = sceneName;
         lastSceneCtl = ctl;
 
-        if (MapNodeCtl.lastSummonCircle == null) {
-            MapNodeCtl.CreatePortal();
-        }
-
         CreateDecorate(sceneName);
     }
 

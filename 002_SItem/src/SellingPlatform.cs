@@ -16,7 +16,7 @@ namespace S.Item
         {
             numCtl = itemCtl.transform.Find("Gold").GetComponent<SpriteNumCtl>();
             numCtl.SetLabelName("Gold", "Default");
-            var template = ItemBase.GetPublicItemBase(itemCtl.valueTag);
+            var template = ItemBase.GetItemBase(itemCtl.valueTag);
             itemCtl.itemBase.gold = template.gold;
             var sprite = ResManager.GetSprite("Icon/Item@" + itemCtl.valueTag);
             itemCtl.sprite.sprite = sprite;

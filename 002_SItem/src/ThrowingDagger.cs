@@ -25,7 +25,7 @@ namespace S.Item
 					dmgStateInfo.sleepTime = 0.5f;
 					var arrowCtl = user.AddArrowCtlEvent("Dagger",user.indicatorTrs.position,dmgStateInfo,false);
 					arrowCtl.SetLifeTime(2);
-					user.info.atkRate = 2.5f;
+					dmgStateInfo.dmgRate = 2.5f;
 					dmgStateInfo.onAtkEnd = new EventInfo(_e =>
 					{
 						var hitArrowCtl = _e.GetParams<ArrowCtl>();

@@ -19,7 +19,6 @@ namespace S.Item
 				var user = e.GetParams<CharaCtl>();
 				if (user != null && user.isLiving)
 				{
-					charaCtl.info.atkRate = 1.5f;
 					var earlyWarningCtl = EffectCtl.Create(charaCtl.transform.position,"EarlyWarning2");
 					earlyWarningCtl.transform.localScale *= 8;
 					earlyWarningCtl.aniPlayer.startEndEvent = new EventInfo(_e =>
@@ -56,6 +55,7 @@ namespace S.Item
 										}
 									});
 									var	atkBoxCtl = charaCtl.AddAtkBoxEvent(overDownPos, new Vector3(0.5f, 100, 0.5f),dmgStateInfo);
+									dmgStateInfo.dmgRate = 1.5f;
 									atkBoxCtl.transform.position = overDownPos;
 								}
 							}

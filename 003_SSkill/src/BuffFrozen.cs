@@ -46,7 +46,6 @@ namespace S.Skill
                 if (lastLevel != buffCtl.level)
                 {
                     if (effectCtl != null) GameObject.Destroy(effectCtl.gameObject);
-                    if (effectCtl == null) return;
                     effectCtl = EffectCtl.Create(buffCtl.transform, Vector3.zero, "FrozenEffect");
                     effectCtl.transform.localScale = chara.shapeCollider.transform.localScale * 2f;
                     effectCtl.transform.position = chara.shapeCollider.bounds.center;

@@ -4,6 +4,7 @@ using System.Reflection;
 
 namespace S.Serialize
 {
+	[System.Serializable]
 	public class SerializeAnimationClipInfo : SerializeBase, System.ICloneable
 	{
 		AnimationClip _clipBind;

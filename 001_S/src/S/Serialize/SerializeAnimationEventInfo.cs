@@ -6,6 +6,7 @@ namespace S.Serialize
 {
 	using UnityEngine;
 	
+	[System.Serializable]
 	public class SerializeAnimationEventInfo:SerializeBase
 	{
 		public string stringParameter;

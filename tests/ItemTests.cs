@@ -1,0 +1,142 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Items in a run: pickups, backpack, throwables, chest, shop, altar and elder (see StartTests, BattleTests).
+/// </summary>
+public class ItemTests : IDisposable
+{
+    public void Dispose() => Scene.Quit();
+
+    static CharaCtl StartRun()
+    {
+        string dir = StartTests.NewData();
+        EngineLoop.SetPaths(dir, dir, false);
+        var guide = new PrefsSaveManager("Guide");
+        guide.Set("FirstPlayGame", false);
+        guide.Save();
+        StartTests.Boot(dir);
+        StartTests.Run("click UIRoot/TitlePanel(Clone)/Buttons/StartGameBtn", "frames 30");
+        var chara = BattlePanelCtl.lastBattlePanel.team1.charaList[0];
+        chara.transform.position = new Vector3(4, 0, -2);
+        return chara;
+    }
+
+    /// <summary>
+    /// Places an item on the player's spot and waits out its pickup lock.
+    /// </summary>
+    static ItemCtl Place(CharaCtl chara, string name, string valueTag = "")
+    {
+        var item = ItemCtl.Create(chara.transform.position, name, 1, valueTag);
+        StartTests.Run("frames 65");
+        return item;
+    }
+
+    [Fact]
+    public void PickingUpEquipsWeaponsCoinsAddGoldAndFoodHeals()
+    {
+        var chara = StartRun();
+        float atk = chara.info.atk;
+        Place(chara, "Dagger");
+        StartTests.Run("key K", "frames 40");
+        Assert.Equal(new[] { "Sword", "Dagger" }, chara.weponList.ConvertAll(e => e.equipName));
+        Assert.Equal(atk - 16 + 15, chara.info.atk);
+        Place(chara, "Coin");
+        StartTests.Run("frames 10");
+        Assert.Equal(1, chara.info.gold);
+        Assert.Contains("Coin \"1\"", Commands.Show());
+
+        chara.info.hp = 50;
+        Place(chara, "Fruit");
+        StartTests.Run("key J", "frames 80");
+        Assert.True(chara.info.hp > 50, "hp " + chara.info.hp);
+        float def = chara.info.def;
+        Place(chara, "WoodShield");
+        StartTests.Run("key J", "frames 40");
+        Assert.Equal(new[] { "SoldierArmor", "WoodShield" }, chara.equipList.ConvertAll(e => e.equipName));
+        Assert.Equal(2, chara.backpackCtl.equipList.Count);
+        Assert.Equal(def, chara.info.def);
+    }
+
+    [Fact]
+    public void OpeningTheChestThrowsOutItsWeaponsAndItemsDrawnToItsWeight()
+    {
+        var chara = StartRun();
+        var chest = ItemCtl.itemList.Find(i => i.itemBase.name == "LowTreasureChest");
+        chara.transform.position = chest.transform.position;
+        StartTests.Run("frames 45", "key J", "frames 400");
+        Assert.True(chest == null);
+        var drawn = chest.valueTag.Split(' ');
+        float weight = 0;
+        foreach (var name in drawn) weight += MapPanelCtl.itemsConsumptionPropsPool.list.Find(i => i.obj == name).weight;
+        Assert.Equal(100, weight);
+        var names = ItemCtl.itemList.FindAll(i => i != null).ConvertAll(i => i.itemName);
+        foreach (var name in drawn) if (name != "Coin") Assert.Contains(name, names);
+        Assert.Contains("Dagger", names);
+        Assert.Contains("Glaive", names);
+    }
+
+    [Fact]
+    public void BackpackOpensMovesThroughItemsAndEquipmentUsesAPotionAndCloses()
+    {
+        var chara = StartRun();
+        Place(chara, "HealingPotion");
+        StartTests.Run("key J", "frames 40");
+        chara.AddItem("ThrowingDagger");
+        var pack = chara.backpackCtl;
+        StartTests.Run("key I", "frames 2");
+        Assert.True(pack.openState);
+        Assert.Contains("Name \"Items\"", Commands.Show());
+        StartTests.Run("key D", "frames 2");
+        Assert.Equal("ThrowingDagger", pack.itemList[0].itemInfo.name);
+        StartTests.Run("key A", "key W", "frames 2");
+        Assert.Equal("HealingPotion", pack.itemList[0].itemInfo.name);
+        Assert.Contains("Name \"Equipments\"", Commands.Show());
+        Assert.Equal(2, pack.equipList.Count);
+        chara.info.hp = 100;
+        StartTests.Run("key W", "key U", "frames 40", "key I", "frames 2");
+        Assert.True(chara.info.hp > 100, "hp " + chara.info.hp);
+        Assert.Equal(new[] { "ThrowingDagger" }, pack.itemList.ConvertAll(i => i.itemInfo.name));
+        Assert.False(pack.openState);
+    }
+
+    [Fact]
+    public void AThrownDaggerHitsWithDamageNumbersAndTheDeadDropCoins()
+    {
+        var chara = StartRun();
+        chara.AddItem("ThrowingDagger");
+        var enemy = BattlePanelCtl.lastBattlePanel.team2.CreateChara(chara.transform.position + new Vector3(2 * chara.faceRate, 0, 0), "Golem");
+        StartTests.Run("frames 30");
+        float hp = enemy.info.hp;
+        StartTests.Run("key U", "frames 20");
+        Assert.Equal(hp - 2.5f * chara.info.atk, enemy.info.hp);
+        Assert.Equal(1, chara.info.atkRate);
+        var num = GameManager.objRoot.Find("SpriteNum");
+        Assert.Equal("-" + (2.5f * chara.info.atk), num.GetChild(0).name + num.GetChild(1).name + num.GetChild(2).name);
+
+        enemy.info.hp = 0;
+        StartTests.Run("frames 150");
+        Assert.True(enemy == null);
+        Assert.InRange(chara.info.gold, 4, 8);
+    }
+
+    [Fact]
+    public void TheShopTellsOfTooLittleGoldAndSellsForThePrice()
+    {
+        var chara = StartRun();
+        chara.info.gold = 30;
+        var platform = Place(chara, "SellingPlatform", "HealingPotion");
+        StartTests.Run("key J", "frames 40");
+        Assert.Contains("Text \"Not enough gold\"", Commands.Show());
+        Assert.Equal(30, chara.info.gold);
+        Assert.Empty(chara.backpackCtl.itemList);
+
+        chara.info.gold = 50;
+        StartTests.Run("key J", "frames 40");
+        Assert.Equal(10, chara.info.gold);
+        Assert.Equal("HealingPotion", chara.backpackCtl.itemList[0].itemInfo.name);
+        StartTests.Run("key J", "frames 40");
+        Assert.Equal(10, chara.info.gold);
+    }
+}
