@@ -93,11 +93,19 @@ public class BattleTests : IDisposable
         Assert.True(MapNodeCtl.preMapNode.closeNode);
     }
 
+    static void ToPortal(CharaCtl chara)
+    {
+        chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
+        StartTests.Run("frames 10");
+        Assert.Contains("MapPanel(Clone)", Commands.Show());
+        Assert.True(chara.actionLock);
+    }
+
     /// <summary>
     /// Four rooms from the monster row, each chosen with the direction keys and the attack key: the
-    /// fourth is the boss, and clearing it advances the floor. A wave drawn empty never ends (the
-    /// dissimilation points can leave too few for any of the room's monsters), so such rooms are
-    /// passed over.
+    /// fourth is the boss, and clearing it advances the floor; between them, the event row's room. A
+    /// wave drawn empty never ends (the dissimilation points can leave too few for any of the room's
+    /// monsters), so such rooms are passed over.
     /// </summary>
     [Fact]
     public void PortalOpensTheMapAndChosenRoomsLeadToTheBossAndTheNextFloor()
@@ -106,17 +114,26 @@ public class BattleTests : IDisposable
         var row = MapPanelCtl.monsterNodeGroup;
         for (int room = 0; room < 4; room++)
         {
-            chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
-            StartTests.Run("frames 10");
-            Assert.Contains("MapPanel(Clone)", Commands.Show());
-            Assert.True(chara.actionLock);
-            int node = row.list.FindIndex(n => !n.closeNode && n.enemyGroupList.TrueForAll(g => g.enemyStrList.Count > 0));
+            if (room == 1)
+            {
+                // The first cleared room adds one to the event row: Up switches to it.
+                ToPortal(chara);
+                StartTests.Run("key W", "key J", "frames 200");
+                var type = MapNodeCtl.preMapNode.info.type;
+                string item = type == MapNodeCtl.Type.Peace ? "SellingPlatform" : type == MapNodeCtl.Type.NPC ? "Elder" : type == MapNodeCtl.Type.Altar ? "Altar" : "SeniorTreasureChest";
+                Assert.Contains(ItemCtl.itemList, i => i != null && i.itemBase.name == item);
+            }
+            ToPortal(chara);
+            if (MapPanelCtl.preGroup != row) StartTests.Run("key S");
+            int node = row.list.FindIndex(n => !n.closeNode && n.enemyGroupList.Count > 0 && n.enemyGroupList.TrueForAll(g => g.enemyStrList.Count > 0));
             for (int i = row.preIndex; i != node; i += Math.Sign(node - i)) StartTests.Run(node > i ? "key D" : "key A");
             StartTests.Run("key J", "frames 200");
             Assert.False(MapPanelCtl.lastMapPanelCtl.active);
             Assert.Same(row.list[node], MapNodeCtl.preMapNode);
             if (room == 3) Assert.Equal(MapNodeCtl.Type.Boss, MapNodeCtl.preMapNode.info.type);
-            Assert.NotEmpty(BattlePanelCtl.lastBattlePanel.team2.charaList);
+            var team2 = BattlePanelCtl.lastBattlePanel.team2.charaList;
+            Assert.NotEmpty(team2);
+            Assert.Equal(team2.Count, new System.Collections.Generic.HashSet<CharaCtl>(team2).Count);
             ClearRoom();
             StartTests.Run("frames 60");
         }
@@ -142,6 +159,8 @@ public class BattleTests : IDisposable
     public void WhenThePlayerIsDownThePauseMenuOpensAndBackToTitleLeavesNothing()
     {
         var chara = StartRun(false);
+        var enemy = BattlePanelCtl.lastBattlePanel.team2.CreateChara(Vector3.one, "Slime");
+        BattlePanelCtl.lastBattlePanel.enemyUICtl = CharaInfoUICtl.Create(enemy, "Enemy");
         chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
         StartTests.Run("frames 10");
         chara.info.hp = 0;

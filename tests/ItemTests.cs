@@ -7,7 +7,14 @@ using Xunit;
 /// </summary>
 public class ItemTests : IDisposable
 {
-    public void Dispose() => Scene.Quit();
+    /// <summary>
+    /// Ends the run through the pause menu's Back to title, which resets the map's static state.
+    /// </summary>
+    public void Dispose()
+    {
+        StartTests.Run("key Escape", "frames 2", "click UIRoot/BattlePanel(Clone)/MenuPanel(Clone)/BackToTitle", "frames 2");
+        Scene.Quit();
+    }
 
     static CharaCtl StartRun()
     {
@@ -138,5 +145,64 @@ public class ItemTests : IDisposable
         Assert.Equal("HealingPotion", chara.backpackCtl.itemList[0].itemInfo.name);
         StartTests.Run("key J", "frames 40");
         Assert.Equal(10, chara.info.gold);
+    }
+
+    /// <summary>
+    /// Walks into the portal and opens the event row's node as a room of the given type.
+    /// </summary>
+    static ItemCtl OpenRoom(CharaCtl chara, MapNodeCtl.Type type, string itemName)
+    {
+        chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
+        StartTests.Run("frames 10", "key S", "frames 2");
+        MapPanelCtl.preGroup.list[MapPanelCtl.preGroup.preIndex].info = new MapNodeCtl.Info("", type);
+        StartTests.Run("key J", "frames 200");
+        var item = ItemCtl.itemList.Find(i => i != null && i.itemName == itemName);
+        chara.transform.position = item.transform.position;
+        return item;
+    }
+
+    [Fact]
+    public void EachAltarSacrificeCostsHealthAndMayGiveTheChestOfItsCount()
+    {
+        var chara = StartRun();
+        var altar = OpenRoom(chara, MapNodeCtl.Type.Altar, "Altar");
+        float full = chara.info.hp;
+        chara.info.hp = 80;
+        StartTests.Run("frames 70", "key J", "frames 120");
+        Assert.Contains("Text \"Not enough blood\"", Commands.Show());
+        Assert.Equal(80, chara.info.hp);
+        chara.info.hp = full;
+        string[] chests = { "LowTreasureChest:80", "LowTreasureChest:120", "SeniorTreasureChest:200" };
+        for (int count = 0; altar != null; count++)
+        {
+            float hp = chara.info.hp;
+            StartTests.Run("frames 70", "key J", "frames 120");
+            Assert.Equal(hp - 80, chara.info.hp);
+            var chest = ItemCtl.itemList.Find(i => i != null && i.itemType == ItemCtl.ItemType.TreasureChest);
+            Assert.Equal(altar == null, chest != null);
+            if (chest != null) Assert.Equal(chests[count], chest.itemName + ":" + chest.itemBase.info.floatDic["Weight"]);
+        }
+    }
+
+    [Fact]
+    public void TheEldersTaskCountsDissimilatedKillsAndGivesAttack()
+    {
+        var chara = StartRun();
+        OpenRoom(chara, MapNodeCtl.Type.NPC, "Elder");
+        float atk = chara.info.atk;
+        StartTests.Run("frames 70", "key J", "frames 60");
+        var team2 = BattlePanelCtl.lastBattlePanel.team2;
+        for (int i = 0; i < 11; i++)
+        {
+            // apart, so the heal that a shield leaves a second after its bearer's death reaches no later one
+            var enemy = team2.CreateChara(new Vector3(3 * (i % 6) - 8, 0, i < 6 ? 3 : -3), "Slime");
+            if (i > 0) BuffCtl.Create(enemy, "StrongShield", 1, 100);
+            StartTests.Run("frames 2");
+            enemy.info.hp = 0;
+            StartTests.Run("frames 5");
+            if (i < 10) Assert.Contains("Des \"" + i + "/10\"", Commands.Show());
+        }
+        Assert.DoesNotContain("TaskLabel", Commands.Show());
+        Assert.Equal(atk + 5, chara.info.atk);
     }
 }

@@ -32,12 +32,13 @@ public class StartTests : IDisposable
     }
 
     /// <summary>
-    /// Starts as a new process would: the key names are registered anew.
+    /// Starts as a new process would: the key names are registered anew, game time runs at 1.
     /// </summary>
     internal static void Boot(string dir, int frames = 120)
     {
         EngineLoop.Reset();
         KeySetting.nameEnumDic.Clear();
+        Game.worldTimeScale = 1;
         Scene.Build(dir);
         Run("frames " + frames);
     }

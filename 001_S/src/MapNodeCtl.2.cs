@@ -747,7 +747,6 @@ public partial class MapNodeCtl
         chara.ai.netID = chara.ai.netWorkID = id_1;
         NetWorkIDManager.SetIDObject(id_1, chara.ai.constructorObj);
         NetWorkIDManager.SetIDObject(id_2, chara.aimMove);
-        enemyTeam.Add(chara);
         var cir = EffectCtl.Create(chara.transform, Vector3.zero, "ParSys/SummonMagicCircle2");
         cir.transform.localScale = Vector3.one * chara.shapeCollider.transform.localScale.x * 1.6f;
         cir.transform.localScale = new Vector3(cir.transform.localScale.x, 1, cir.transform.localScale.x);
@@ -786,8 +785,8 @@ public partial class MapNodeCtl
             item.aniPlayer.Play("Drop");
             item.aniPlayer.AddEvent(new EventInfo( __e =>
             {
-                Game.PlaySound("Drop", "wav", transform.position, 0.3f, 1.2f);
-                EffectCtl.Create(transform.position, "ParSys/Dust");
+                Game.PlaySound("Drop", "wav", item.transform.position, 0.3f, 1.2f);
+                EffectCtl.Create(item.transform.position, "ParSys/Dust");
             }, "effect"));
         });
     }

@@ -35,7 +35,6 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler
             NetWorkIDManager.SetIDObject(chara.ai.netID, chara.ai.constructorObj);
             NetWorkIDManager.SetIDObject(args.Next<int>(), chara.aimMove);
             chara.info.hp = chara.info.maxHp = chara.info.hp * (1 + MapPanelCtl.floor * 0.5f);
-            enemyTeam.Add(chara);
             wasTrigger = true;
 
             var cir = EffectCtl.Create(chara.transform, Vector3.zero, "ParSys/SummonMagicCircle2");

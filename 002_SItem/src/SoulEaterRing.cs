@@ -52,7 +52,7 @@ namespace S.Item
                     srcChara.info.maxHp += 25;
                     srcChara.info.atk += 1;
                     atkBounsSum += 1;
-                    maxHpBounsSum += 20;
+                    maxHpBounsSum += 25;
                 }
             }
         }
