@@ -21,7 +21,7 @@ public class BattleTests : IDisposable
     /// <summary>
     /// Boots on fresh data, the guide's first-play flag set as given, and starts a run.
     /// </summary>
-    static CharaCtl StartRun(bool firstPlay)
+    internal static CharaCtl StartRun(bool firstPlay)
     {
         string dir = StartTests.NewData();
         EngineLoop.SetPaths(dir, dir, false);

@@ -11,18 +11,7 @@ public class BuffTests : IDisposable
 {
     public void Dispose() => Scene.Quit();
 
-    static CharaCtl StartRun()
-    {
-        string dir = StartTests.NewData();
-        EngineLoop.SetPaths(dir, dir, false);
-        var guide = new PrefsSaveManager("Guide");
-        guide.Set("FirstPlayGame", false);
-        guide.Save();
-        Game.worldTimeScale = 1; // as in a new process: a run left in slow motion or paused keeps it
-        StartTests.Boot(dir);
-        StartTests.Run("click UIRoot/TitlePanel(Clone)/Buttons/StartGameBtn", "frames 30");
-        return BattlePanelCtl.lastBattlePanel.team1.charaList[0];
-    }
+    static CharaCtl StartRun() => BattleTests.StartRun(false);
 
     static void Frames(int n) => StartTests.Run("frames " + n);
 

@@ -18,14 +18,7 @@ public class ItemTests : IDisposable
 
     static CharaCtl StartRun()
     {
-        string dir = StartTests.NewData();
-        EngineLoop.SetPaths(dir, dir, false);
-        var guide = new PrefsSaveManager("Guide");
-        guide.Set("FirstPlayGame", false);
-        guide.Save();
-        StartTests.Boot(dir);
-        StartTests.Run("click UIRoot/TitlePanel(Clone)/Buttons/StartGameBtn", "frames 30");
-        var chara = BattlePanelCtl.lastBattlePanel.team1.charaList[0];
+        var chara = BattleTests.StartRun(false);
         chara.transform.position = new Vector3(4, 0, -2);
         return chara;
     }
