@@ -103,9 +103,7 @@ public class BattleTests : IDisposable
 
     /// <summary>
     /// Four rooms from the monster row, each chosen with the direction keys and the attack key: the
-    /// fourth is the boss, and clearing it advances the floor; between them, the event row's room. A
-    /// wave drawn empty never ends (the dissimilation points can leave too few for any of the room's
-    /// monsters), so such rooms are passed over.
+    /// fourth is the boss, and clearing it advances the floor; between them, the event row's room.
     /// </summary>
     [Fact]
     public void PortalOpensTheMapAndChosenRoomsLeadToTheBossAndTheNextFloor()
@@ -125,7 +123,7 @@ public class BattleTests : IDisposable
             }
             ToPortal(chara);
             if (MapPanelCtl.preGroup != row) StartTests.Run("key S");
-            int node = row.list.FindIndex(n => !n.closeNode && n.enemyGroupList.Count > 0 && n.enemyGroupList.TrueForAll(g => g.enemyStrList.Count > 0));
+            int node = row.list.FindIndex(n => !n.closeNode);
             for (int i = row.preIndex; i != node; i += Math.Sign(node - i)) StartTests.Run(node > i ? "key D" : "key A");
             StartTests.Run("key J", "frames 200");
             Assert.False(MapPanelCtl.lastMapPanelCtl.active);
@@ -139,6 +137,36 @@ public class BattleTests : IDisposable
         }
         Assert.Equal(2, MapPanelCtl.floor);
         Assert.Equal("2", MapPanelCtl.lastMapPanelCtl.floorLabel.text);
+    }
+
+    /// <summary>
+    /// With only a monster dearer than the 20 points a wave keeps back, dissimilations could leave a wave
+    /// with none, and its room never ended.
+    /// </summary>
+    [Fact]
+    public void EveryWaveDrawsAMonsterSoTheRoomEndsWithPortalAndChest()
+    {
+        MapPanelCtl.enemyStrPool = new ObjectPool<string>();
+        MapPanelCtl.enemyStrPool.Add("Golem", 60);
+        try
+        {
+            var chara = StartRun(false);
+            ToPortal(chara);
+            foreach (var node in MapPanelCtl.monsterNodeGroup.list)
+                Assert.All(node.enemyGroupList, g => Assert.NotEmpty(g.enemyStrList));
+            StartTests.Run("key J", "frames 200");
+            Predicate<ItemCtl> chest = i => i != null && i.itemBase.name.EndsWith("TreasureChest");
+            int chests = ItemCtl.itemList.FindAll(chest).Count;
+            Assert.DoesNotContain("Portal(Clone)", Commands.Show());
+            ClearRoom();
+            StartTests.Run("frames 60");
+            Assert.Contains("Portal(Clone)", Commands.Show());
+            Assert.True(ItemCtl.itemList.FindAll(chest).Count > chests);
+        }
+        finally
+        {
+            MapPanelCtl.enemyStrPool = new ObjectPool<string>();
+        }
     }
 
     [Fact]

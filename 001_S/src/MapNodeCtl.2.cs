@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -526,7 +527,7 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler, IPointe
     static List<string> SelectCharaList(float maxPoint, ObjectPool<string> pool,ref int disCount)
     {
         List<string> enemyStrList = new List<string>();
-        int disMaxCount = Mathf.FloorToInt((maxPoint - 20) / dissimilationPoint);
+        int disMaxCount = Mathf.FloorToInt((maxPoint - Mathf.Max(20, pool.list.Min(e => e.weight))) / dissimilationPoint);
         int disC = GameHelp.Random(0, disMaxCount);
         for (int i = 0; i < disC; i++)
         {
