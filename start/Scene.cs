@@ -7,7 +7,6 @@
 using System.IO;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Scene
@@ -32,7 +31,6 @@ public static class Scene
         camera.AddComponent<AimMove>();
         camera.AddComponent<Skybox>();
         camera.AddComponent<CameraLockCtl>();
-        new GameObject("EventSystem").AddComponent<EventSystem>();
 
         root = new GameObject("GameManager");
         root.SetActive(false);
@@ -42,7 +40,6 @@ public static class Scene
         var ui = Child(root, "UIRoot");
         ui.AddComponent<Canvas>();
         ui.AddComponent<CanvasScaler>();
-        ui.AddComponent<GraphicRaycaster>();
         ui.AddComponent<PanelCtl>();
         Child(ui, "Camera").AddComponent<Camera>();
         Child(ui, "Ping").AddComponent<Text>();

@@ -28,7 +28,6 @@ namespace UnityEngine
         }
         public string url { get; }
         public string error { get; }
-        public bool isDone => true;
         public byte[] bytes => m_Bytes;
         public string text => new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF');
         public AssetBundle assetBundle => m_Bundle ??= error == null ? AssetBundle.LoadFromMemory(m_Bytes) : null;
@@ -82,7 +81,6 @@ namespace UnityEngine
             clip.SetData(data, 0);
             return clip;
         }
-        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects && m_Main is GameObject main) EngineLoop.DestroyNow(main);

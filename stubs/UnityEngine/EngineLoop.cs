@@ -36,8 +36,6 @@ namespace UnityEngine
         public static void Release(KeyCode key) => Input.pendUp.Add(key);
         /// <summary>Presses a key for exactly the next frame.</summary>
         public static void Tap(KeyCode key) { Input.pendDown.Add(key); Input.tapped.Add(key); }
-        public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
-        public static void SetTouches(params Touch[] touches) { Input.touchList.Clear(); Input.touchList.AddRange(touches); }
 
         /// <summary>Runs one frame: input edges, Time, Start, FixedUpdate steps with physics, Update, coroutines, LateUpdate, OnGUI, destroys, end-of-frame coroutines.</summary>
         public static void RunFrame(float deltaTime)

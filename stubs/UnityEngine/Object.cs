@@ -39,7 +39,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { if (Alive(obj)) EngineLoop.ScheduleDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineLoop.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static Object Instantiate(Object original) => EngineLoop.Clone(original, null, false, null, null);
         public static Object Instantiate(Object original, Transform parent) => EngineLoop.Clone(original, parent, false, null, null);
@@ -186,11 +185,9 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool m_awoken, m_started;
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopAllCoroutines() { foreach (var c in EngineLoop.coroutines.ToArray()) if (c.owner == this) c.Stop(); }
     }
 
     public class ScriptableObject : Object

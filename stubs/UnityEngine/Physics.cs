@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
     public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
     public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
     [Flags]
     public enum RigidbodyConstraints
     {
@@ -77,12 +76,6 @@ namespace UnityEngine
         public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
         public RigidbodyInterpolation interpolation { get => m_Interpolate; set => m_Interpolate = value; }
         public CollisionDetectionMode collisionDetectionMode { get => m_CollisionDetection; set => m_CollisionDetection = value; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (m_IsKinematic) return;
-            float dt = Time.fixedDeltaTime;
-            m_Velocity += mode switch { ForceMode.Force => force * (dt / m_Mass), ForceMode.Acceleration => force * dt, ForceMode.Impulse => force / m_Mass, _ => force };
-        }
     }
 
     public struct ContactPoint

@@ -110,7 +110,6 @@ namespace UnityEngine
         public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
         public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
         public int vertexCount { get { return m_Vertices == null ? 0 : m_Vertices.Length; } }
-        public int subMeshCount { get { return m_Indices.Count; } }
         public Bounds bounds { get; set; }
 
         /// <summary>All triangle sub-meshes' indices in order; setting makes them the one sub-mesh.</summary>
@@ -170,7 +169,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string key, T fallback = default(T)) { object v; return p.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
         public bool HasProperty(string propertyName) { return p.ContainsKey(propertyName); }
@@ -281,7 +279,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5;
         public float fieldOfView { get; set; } = 60;
         public float nearClipPlane { get; set; } = .3f;
-        public float farClipPlane { get; set; } = 1000;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>The first enabled camera in an active object tagged or named MainCamera, else the first enabled camera.</summary>
