@@ -67,10 +67,7 @@ public class AIBase : CharaCallBase {
     /// 角色销毁时回收,将AI对象移出网络ID表
     /// </summary>
     public void Recovery() {
-        object obj;
-        if (NetWorkIDManager.objList.TryGetValue(netID, out obj) && obj == constructorObj) {
-            NetWorkIDManager.objList.Remove(netID);
-        }
+        NetWorkIDManager.RemoveIDObject(netID, constructorObj);
     }
 
     public CharaCtl recentTeammates {

@@ -5,17 +5,11 @@ using UnityEngine;
 /// </summary>
 public class AnimatorHelp
 {
-    public delegate void StateEvent(AnimatorStateInfo stateInfo);
-    public StateEvent enterEvent;
-    public StateEvent exitEvent;
-
     public void StateEnter(AnimatorStateInfo stateInfo)
     {
-        if (enterEvent != null) enterEvent(stateInfo);
     }
 
     public void StateExit(AnimatorStateInfo stateInfo)
     {
-        if (exitEvent != null) exitEvent(stateInfo);
     }
 }

@@ -644,7 +644,7 @@ public partial class CharaCtl : NetWorkBehavior
             {
                 if (shieldEquip != null && itemCtl != null)
                 {
-                    RemoveEquipInfo(itemCtl, equipList.IndexOf(shieldEquip));
+                    RemoveEquipInfoWithType(itemCtl, EquipType.Shield);
                 }
                 equipInfo.partName = "Shield";
                 ornamentList.Add(equipInfo);
@@ -656,7 +656,7 @@ public partial class CharaCtl : NetWorkBehavior
             {
                 if (clothEquip != null && itemCtl != null)
                 {
-                    RemoveEquipInfo(itemCtl, equipList.IndexOf(clothEquip));
+                    RemoveEquipInfoWithType(itemCtl, EquipType.Cloth);
                 }
                 equipInfo.partName = "Cloth";
                 ornamentList.Add(equipInfo);

@@ -27,10 +27,7 @@ public static class Game
     /// </summary>
     static GameObject Prefab(string path)
     {
-        var go = SerializeHelp.GetResObject("LocalResources/Prefab/" + path + ".prefab", typeof(GameObject).FullName) as GameObject;
-        if (go == null)
-            Debug.Log("找不到文件:" + path);
-        return go;
+        return ResManager.GetRes<GameObject>("LocalResources/Prefab/" + path + ".prefab");
     }
     public static GameObject UIObj(string name) { return Prefab("UI/" + name); }
     public static GameObject SObj(string name) { return Prefab("System/" + name); }

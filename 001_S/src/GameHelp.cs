@@ -247,9 +247,7 @@ public static class GameHelp
 
     public static void WriteFile(string path, byte[] bytes, FileMode mode)
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        using (var fs = new FileStream(path, mode))
-            fs.Write(bytes, 0, bytes.Length);
+        S.Serialize.SerializeHelp.WriteFile(path, bytes, mode);
     }
 
     public static string BytesToString(byte[] bytes)

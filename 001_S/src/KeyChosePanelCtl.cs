@@ -16,9 +16,11 @@ public class KeyChosePanelCtl : PanelCtl
         
     }
 
+    static readonly KeyCode[] allKeys = (KeyCode[])System.Enum.GetValues(typeof(KeyCode));
+
     void Update()
     {
-        foreach (KeyCode k in System.Enum.GetValues(typeof(KeyCode)))
+        foreach (KeyCode k in allKeys)
         {
             if (Input.GetKeyDown(k))
             {

@@ -61,6 +61,16 @@ public static class NetWorkIDManager
         if (obj is NetWorkBehavior) ((NetWorkBehavior)obj).netWorkID = id;
         else if (obj is NetWorkBase) ((NetWorkBase)obj).netWorkID = id;
     }
+
+    /// <summary>
+    /// Takes id out of the table if it still holds obj.
+    /// </summary>
+    public static void RemoveIDObject(int id, object obj)
+    {
+        object held;
+        if (objList.TryGetValue(id, out held) && held == obj)
+            objList.Remove(id);
+    }
 }
 
 public class NetWorkBehavior : MonoBehaviour
@@ -81,9 +91,7 @@ public class NetWorkBehavior : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
-        object obj;
-        if (NetWorkIDManager.objList.TryGetValue(netWorkID, out obj) && obj == (object)this)
-            NetWorkIDManager.objList.Remove(netWorkID);
+        NetWorkIDManager.RemoveIDObject(netWorkID, this);
     }
 
     static string Key(MethodInfo m)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TimerEventCtl : MonoBehaviour
 {
-    EventInfo eventInfo;
+    protected EventInfo eventInfo;
     float timer;
     float time;
 
@@ -12,8 +12,7 @@ public class TimerEventCtl : MonoBehaviour
         if (rate >= 1)
         {
             timer = 0;
-            eventInfo.Invoke();
-            Destroy(this);
+            OnTime();
         }
         else
         {
@@ -21,9 +20,20 @@ public class TimerEventCtl : MonoBehaviour
         }
     }
 
+    protected virtual void OnTime()
+    {
+        eventInfo.Invoke();
+        Destroy(this);
+    }
+
     public static TimerEventCtl Create(float time, EventInfo eventInfo)
     {
-        var timeControl = GameManager.instance.gameObject.AddComponent<TimerEventCtl>();
+        return Create<TimerEventCtl>(time, eventInfo);
+    }
+
+    protected static T Create<T>(float time, EventInfo eventInfo) where T : TimerEventCtl
+    {
+        var timeControl = GameManager.instance.gameObject.AddComponent<T>();
         timeControl.time = time;
         timeControl.eventInfo = eventInfo;
         return timeControl;

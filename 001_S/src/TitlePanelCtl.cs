@@ -36,7 +36,7 @@ public class TitlePanelCtl : PanelCtl
         PlayerControler p = GameManager.player1Ctl;
         bool last = p.KeyDownOnce(KeyEnum.Up), next = p.KeyDownOnce(KeyEnum.Down);
         bool chose = p.KeyDownOnce(KeyEnum.AttackA) | p.KeyDownOnce(KeyEnum.Use);
-        if (GetComponentsInChildren<PanelCtl>().Length > 1) return;
+        if (!(last || next || chose) || GetComponentsInChildren<PanelCtl>().Length > 1) return;
         if (last) group.Last();
         if (next) group.Next();
         if (chose) group.Chose();
