@@ -23,6 +23,7 @@ public class BattleTests : IDisposable
     /// </summary>
     internal static CharaCtl StartRun(bool firstPlay)
     {
+        Scene.Quit();
         string dir = StartTests.NewData();
         EngineLoop.SetPaths(dir, dir, false);
         var guide = new PrefsSaveManager("Guide");
@@ -43,7 +44,6 @@ public class BattleTests : IDisposable
         Assert.Equal(new[] { "Sword" }, chara.weponList.ConvertAll(e => e.equipName));
         Assert.Equal("SoldierArmor", chara.clothEquip.equipName);
         Assert.Equal("WoodShield", chara.shieldEquip.equipName);
-        Scene.Quit();
 
         StartRun(true);
         shown = Commands.Show();
@@ -93,7 +93,7 @@ public class BattleTests : IDisposable
         Assert.True(MapNodeCtl.preMapNode.closeNode);
     }
 
-    static void ToPortal(CharaCtl chara)
+    internal static void ToPortal(CharaCtl chara)
     {
         chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
         StartTests.Run("frames 10");
@@ -189,8 +189,7 @@ public class BattleTests : IDisposable
         var chara = StartRun(false);
         var enemy = BattlePanelCtl.lastBattlePanel.team2.CreateChara(Vector3.one, "Slime");
         BattlePanelCtl.lastBattlePanel.enemyUICtl = CharaInfoUICtl.Create(enemy, "Enemy");
-        chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
-        StartTests.Run("frames 10");
+        ToPortal(chara);
         chara.info.hp = 0;
         StartTests.Run("frames 10");
         Assert.Equal(0, Time.timeScale);
@@ -202,8 +201,7 @@ public class BattleTests : IDisposable
 
         // A second run's map starts afresh: its progress dots are its own.
         StartTests.Run("click UIRoot/TitlePanel(Clone)/Buttons/StartGameBtn", "frames 30");
-        BattlePanelCtl.lastBattlePanel.team1.charaList[0].transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
-        StartTests.Run("frames 10");
+        ToPortal(BattlePanelCtl.lastBattlePanel.team1.charaList[0]);
         Assert.Equal(15, NodePointCtl.ctlList.Count);
     }
 }

@@ -145,8 +145,8 @@ public class ItemTests : IDisposable
     /// </summary>
     static ItemCtl OpenRoom(CharaCtl chara, MapNodeCtl.Type type, string itemName)
     {
-        chara.transform.position = SceneCtl.lastSceneCtl.portalPos.transform.position;
-        StartTests.Run("frames 10", "key S", "frames 2");
+        BattleTests.ToPortal(chara);
+        StartTests.Run("key S", "frames 2");
         MapPanelCtl.preGroup.list[MapPanelCtl.preGroup.preIndex].info = new MapNodeCtl.Info("", type);
         StartTests.Run("key J", "frames 200");
         var item = ItemCtl.itemList.Find(i => i != null && i.itemName == itemName);

@@ -34,11 +34,16 @@ public class StartTests : IDisposable
     /// <summary>
     /// Starts as a new process would: the key names are registered anew, game time runs at 1.
     /// </summary>
-    internal static void Boot(string dir, int frames = 120)
+    static void Fresh()
     {
         EngineLoop.Reset();
         KeySetting.nameEnumDic.Clear();
         Game.worldTimeScale = 1;
+    }
+
+    internal static void Boot(string dir, int frames = 120)
+    {
+        Fresh();
         Scene.Build(dir);
         Run("frames " + frames);
     }
@@ -101,7 +106,6 @@ public class StartTests : IDisposable
         Run("key UpArrow", "key J", "frames 10");
         Assert.True(EngineLoop.QuitRequested);
 
-        Scene.Quit();
         Boot(dir);
         Assert.Equal((int)KeyCode.UpArrow, KeyConfigPanelCtl.Player1keyList[0].keyCode);
     }
@@ -149,8 +153,7 @@ public class StartTests : IDisposable
     public void QuitEndsTheProgramWithTheSettingsSaved()
     {
         string dir = NewData(), panel = title + "/KeyConfigPanel(Clone)";
-        EngineLoop.Reset();
-        KeySetting.nameEnumDic.Clear();
+        Fresh();
         Console.SetIn(new OpenInput("frames 100", "click " + title + "/Buttons/KeyConfigBtn", "frames 1",
             "click " + panel + "/Keys/KeyBtnCfg(Clone)[6]", "frames 1", "key Z", "frames 1", "click " + panel + "/Ok", "frames 1",
             "click " + title + "/Buttons/QuitGameBtn", "frames 1"));
