@@ -17,7 +17,6 @@ namespace UnityEngine
         AssetBundle m_Bundle;
         public WWW(string url)
         {
-            this.url = url;
             try
             {
                 if (url.StartsWith("http://") || url.StartsWith("https://")) throw new NotSupportedException("only local files can be read");
@@ -26,10 +25,8 @@ namespace UnityEngine
             }
             catch (Exception e) { error = e.Message; m_Bytes = new byte[0]; }
         }
-        public string url { get; }
         public string error { get; }
         public byte[] bytes => m_Bytes;
-        public string text => new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF');
         public AssetBundle assetBundle => m_Bundle ??= error == null ? AssetBundle.LoadFromMemory(m_Bytes) : null;
         public void Dispose() { }
     }
@@ -38,10 +35,6 @@ namespace UnityEngine
     {
         internal byte[] m_Bytes = new byte[0];
         public TextAsset() { }
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
-        public string text => Encoding.UTF8.GetString(m_Bytes);
-        public byte[] bytes => m_Bytes;
-        public override string ToString() => text;
     }
 
     /// <summary>One prefab file in the stand-in's JSON prefab format; mainAsset is its template GameObject, outside the scene.</summary>
@@ -83,7 +76,6 @@ namespace UnityEngine
         }
         public void Unload(bool unloadAllLoadedObjects)
         {
-            if (unloadAllLoadedObjects && m_Main is GameObject main) EngineLoop.DestroyNow(main);
             m_destroyed = true;
         }
     }
@@ -91,7 +83,6 @@ namespace UnityEngine
     public static class Resources
     {
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => EngineLoop.FindObjects(typeof(T), true).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfTypeAll(Type type) => EngineLoop.FindObjects(type, true).ToArray();
         public static void UnloadUnusedAssets() { }
     }
 
@@ -141,8 +132,6 @@ namespace UnityEngine
                 foreach (var c in comps.EnumerateArray())
                 {
                     string tn = Str(c, "type");
-                    if (tn == "Transform") continue;
-                    if (tn == "RectTransform") { claimed.Add(go.AddComponent<RectTransform>()); continue; }
                     var t = FindType(tn);
                     if (t == null) { Debug.LogError("Prefab: unknown component type " + tn); continue; }
                     var existing = go.m_comps.FirstOrDefault(x => x.GetType() == t && !claimed.Contains(x));
@@ -165,7 +154,7 @@ namespace UnityEngine
             foreach (var c in comps.EnumerateArray())
             {
                 var tn = Str(c, "type");
-                var t = tn == "Transform" || tn == "RectTransform" ? typeof(Transform) : FindType(tn);
+                var t = FindType(tn);
                 var comp = t == null ? null : go.m_comps.FirstOrDefault(x => t.IsInstanceOfType(x) && !used.Contains(x));
                 if (comp == null || !c.TryGetProperty("fields", out var fields)) continue;
                 used.Add(comp);

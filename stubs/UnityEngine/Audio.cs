@@ -39,9 +39,8 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Math.Clamp(value, 0f, 1f); } }
         public float pitch { get; set; } = 1;
         public float time { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
     }
 

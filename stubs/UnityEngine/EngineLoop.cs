@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static List<GameObject> gameObjects = new();
         internal static List<MonoBehaviour> behaviours = new();
         internal static List<Coroutine> coroutines = new();
-        static List<(Object obj, float at)> pendingDestroy = new();
+        static List<Object> pendingDestroy = new();
         static double fixedAccum, time, fixedTime, unscaledTime;
 
         /// <summary>Set by Application.Quit.</summary>
@@ -26,7 +26,6 @@ namespace UnityEngine
         {
             Application.persistentDataPath = persistentDataPath;
             Application.streamingAssetsPath = streamingAssetsPath;
-            Application.dataPath = System.IO.Path.GetDirectoryName(persistentDataPath.TrimEnd('/', '\\')) ?? persistentDataPath;
             Application.isEditor = isEditor;
         }
 
@@ -43,9 +42,7 @@ namespace UnityEngine
             Input.NextFrame();
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
-            Time.unscaledTime = (float)(unscaledTime += deltaTime);
-            Time.realtimeSinceStartup = Time.unscaledTime;
-            float dt = Math.Min(deltaTime, Time.maximumDeltaTime) * Time.timeScale;
+            float dt = Math.Min(deltaTime, 1f / 3) * Time.timeScale;
             Time.deltaTime = dt;
             Time.time = (float)(time += dt);
             ForEach(null);
@@ -53,7 +50,6 @@ namespace UnityEngine
             while (fixedAccum >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
             {
                 fixedAccum -= Time.fixedDeltaTime;
-                Time.fixedTime = (float)(fixedTime += Time.fixedDeltaTime);
                 Time.deltaTime = Time.fixedDeltaTime;
                 ForEach("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
@@ -77,9 +73,9 @@ namespace UnityEngine
             fixedAccum = time = fixedTime = unscaledTime = 0;
             QuitRequested = false;
             Application.ClearLogHandlers();
-            Time.deltaTime = Time.unscaledDeltaTime = Time.time = Time.fixedTime = Time.unscaledTime = Time.realtimeSinceStartup = 0;
+            Time.deltaTime = Time.unscaledDeltaTime = Time.time = 0;
             Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
-            Input.held.Clear(); Input.down.Clear(); Input.up.Clear(); Input.pendDown.Clear(); Input.pendUp.Clear(); Input.tapped.Clear(); Input.touchList.Clear();
+            Input.held.Clear(); Input.down.Clear(); Input.up.Clear(); Input.pendDown.Clear(); Input.pendUp.Clear(); Input.tapped.Clear();
             Input.mousePosition = Vector3.zero;
             Physics.Reset();
         }
@@ -178,16 +174,15 @@ namespace UnityEngine
         }
 
         // ---- destroy ----
-        internal static void ScheduleDestroy(Object o, float t) => pendingDestroy.Add((o, Time.time + t));
+        internal static void ScheduleDestroy(Object o) => pendingDestroy.Add(o);
 
         static void ProcessDestroys()
         {
-            for (int guard = 0; guard < 100; guard++)
+            for (int guard = 0; guard < 100 && pendingDestroy.Count > 0; guard++)
             {
-                var due = pendingDestroy.Where(p => p.at <= Time.time).ToList();
-                if (due.Count == 0) break;
-                pendingDestroy.RemoveAll(p => p.at <= Time.time);
-                foreach (var p in due) DestroyNow(p.obj);
+                var due = pendingDestroy.ToArray();
+                pendingDestroy.Clear();
+                foreach (var o in due) DestroyNow(o);
             }
             behaviours.RemoveAll(b => b.m_destroyed);
             gameObjects.RemoveAll(g => g.m_destroyed);
@@ -288,32 +283,20 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (ReferenceEquals(original, null)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (!(original is GameObject || original is Component))
-            {
-                var copy = original.ShallowClone();
-                copy.m_id = ++nextId;
-                copy.m_destroyed = false;
-                copy.m_name = original.m_name + "(Clone)";
-                assets.Add(copy, null);
-                map[original] = copy;
-                CopyFields(original, copy, map);
-                return copy;
-            }
-            var src = original as GameObject ?? ((Component)original).m_go;
+            var src = (GameObject)original;
             var root = CloneTree(src, map);
             foreach (var kv in map.ToArray()) if (kv.Key is Component c) CopyFields(c, kv.Value, map);
             root.m_name = src.m_name + "(Clone)";
             var rt = root.m_trs;
-            if (pos.HasValue) { rt.localPosition = pos.Value; rt.localRotation = rot.Value; }
-            else if (src.m_trs.m_parent != null && (parent == null || worldStays)) { rt.localPosition = src.m_trs.position; rt.localRotation = src.m_trs.rotation; }
+            if (src.m_trs.m_parent != null && parent == null) { rt.localPosition = src.m_trs.position; rt.localRotation = src.m_trs.rotation; }
             root.m_activeSelf = false;
-            if (parent != null) rt.SetParent(parent, worldStays);
+            if (parent != null) rt.SetParent(parent, false);
             root.SetActive(src.m_activeSelf);
-            return map[original] as Object;
+            return root;
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map)

@@ -24,7 +24,6 @@ namespace UnityEngine
             set { if (this is Component c && c.m_go != null) c.m_go.m_name = value; else m_name = value; }
         }
         public int GetInstanceID() => m_id;
-        internal Object ShallowClone() => (Object)MemberwiseClone();
         public override int GetHashCode() => m_id;
         public override bool Equals(object o) => o is Object other ? this == other : o == null && !Alive(this);
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -35,26 +34,17 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => Alive(o);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0);
-        public static void Destroy(Object obj, float t) { if (Alive(obj)) EngineLoop.ScheduleDestroy(obj, t); }
+        public static void Destroy(Object obj) { if (Alive(obj)) EngineLoop.ScheduleDestroy(obj); }
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineLoop.DestroyNow(obj);
 
-        public static Object Instantiate(Object original) => EngineLoop.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => EngineLoop.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => EngineLoop.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineLoop.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => EngineLoop.Clone(original, parent, true, position, rotation);
+        public static Object Instantiate(Object original) => EngineLoop.Clone(original, null);
+        public static Object Instantiate(Object original, Transform parent) => EngineLoop.Clone(original, parent);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => EngineLoop.FindObjects(type, false).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => EngineLoop.FindObjects(typeof(T), false).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => EngineLoop.FindObjects(type, false).ToArray();
     }
 
     public sealed class GameObject : Object
@@ -65,7 +55,6 @@ namespace UnityEngine
         [NonSerialized] internal int m_layer;
         [NonSerialized] internal string m_tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             m_name = name;
@@ -79,7 +68,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get => m_layer; set => m_layer = value; }
         public string tag { get => m_tag; set => m_tag = value; }
-        public bool CompareTag(string t) => m_tag == t;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => !m_destroyed && m_activeSelf && (m_trs.m_parent == null ? !m_asset : m_trs.m_parent.m_go.activeInHierarchy);
         [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
@@ -116,13 +104,9 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_comps.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => m_comps.OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => m_comps.Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>(false).FirstOrDefault();
-        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => (Component)EngineLoop.InChildren(this, type, false).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => EngineLoop.InChildren(this, typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => EngineLoop.InChildren(this, type, includeInactive).Cast<Component>().ToArray();
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
         public Component GetComponentInParent(Type type)
         {
@@ -131,17 +115,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var g in EngineLoop.gameObjects)
-                    if (g.m_trs.m_parent == null && g.m_name == parts[0] && g.activeInHierarchy && g.m_trs.Find(parts[1]) is Transform t && t.m_go.activeInHierarchy) return t.m_go;
-                return null;
-            }
-            return EngineLoop.gameObjects.FirstOrDefault(g => g.m_name == name && g.activeInHierarchy && !g.m_destroyed);
-        }
     }
 
     public class Component : Object
@@ -150,19 +123,12 @@ namespace UnityEngine
         public GameObject gameObject => m_go;
         public Transform transform => m_go?.m_trs;
         public string tag { get => m_go.tag; set => m_go.tag = value; }
-        public bool CompareTag(string t) => m_go.CompareTag(t);
         public T GetComponent<T>() => m_go.GetComponent<T>();
         public Component GetComponent(Type type) => m_go.GetComponent(type);
         public T[] GetComponents<T>() => m_go.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_go.GetComponents(type);
         public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => m_go.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_go.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
-        public Component GetComponentInParent(Type type) => m_go.GetComponentInParent(type);
     }
 
     public class Behaviour : Component
@@ -192,8 +158,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 
     public class YieldInstruction { }

@@ -81,9 +81,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     public class Collision
@@ -91,7 +88,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public Transform transform => collider?.transform;
-        public GameObject gameObject => collider?.gameObject;
     }
 
     public struct RaycastHit
@@ -106,10 +102,9 @@ namespace UnityEngine
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers { get; set; } = true;
+        public static Vector3 gravity { get; } = new Vector3(0, -9.81f, 0);
         static HashSet<(Collider, Collider)> contacts = new();
-        internal static void Reset() { contacts.Clear(); gravity = new Vector3(0, -9.81f, 0); queriesHitTriggers = true; }
+        internal static void Reset() { contacts.Clear(); }
 
         /// <summary>Colliders that take part in physics now: enabled, on active objects in the scene.</summary>
         static List<Collider> Live()
@@ -147,25 +142,18 @@ namespace UnityEngine
             foreach (var c in Live())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && (q == QueryTriggerInteraction.Ignore || q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers)) continue;
+                if (c.isTrigger && q == QueryTriggerInteraction.Ignore) continue;
                 if (RayBox(c.bounds, origin, dir, maxDistance, out float d, out Vector3 n))
                     hits.Add(new RaycastHit { point = origin + dir * d, normal = n, distance = d, collider = c });
             }
             return hits.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, q);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = RaycastAll(origin, direction, maxDistance, layerMask, q);
-            hitInfo = hits.OrderBy(h => h.distance).FirstOrDefault();
-            return hits.Length > 0;
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, q);
 
         /// <summary>One fixed step: moves dynamic rigidbodies (gravity, velocity, push-out from solid boxes), then sends trigger and collision messages.</summary>
         internal static void Step(float dt)
         {
             var live = Live();
+            var bodies = live.Select(c => c.attachedRigidbody).ToArray();
             foreach (var g in EngineLoop.gameObjects.ToArray())
             {
                 if (g.m_destroyed || !g.activeInHierarchy || !(g.GetComponent(typeof(Rigidbody)) is Rigidbody rb) || rb.isKinematic) continue;
@@ -180,10 +168,12 @@ namespace UnityEngine
                 foreach (var mine in live)
                 {
                     if (mine.m_go != g || mine.isTrigger) continue;
-                    foreach (var other in live)
+                    Bounds a = mine.bounds;
+                    for (int j = 0; j < live.Count; j++)
                     {
-                        if (other.isTrigger || other.attachedRigidbody == rb) continue;
-                        Bounds a = mine.bounds, b = other.bounds;
+                        var other = live[j];
+                        if (other.isTrigger || bodies[j] == rb) continue;
+                        Bounds b = other.bounds;
                         if (!a.Intersects(b)) continue;
                         // push out along the axis of least penetration
                         int axis = 0; float best = float.MaxValue, push = 0;
@@ -192,7 +182,7 @@ namespace UnityEngine
                             float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i], p = up < down ? up : -down;
                             if (Math.Abs(p) < best) { best = Math.Abs(p); axis = i; push = p; }
                         }
-                        var pos = g.m_trs.position; pos[axis] += push; g.m_trs.position = pos;
+                        var pos = g.m_trs.position; pos[axis] += push; g.m_trs.position = pos; a = mine.bounds;
                         var vel = rb.velocity;
                         if (vel[axis] * push < 0) { vel[axis] = 0; rb.velocity = vel; }
                     }
@@ -201,7 +191,6 @@ namespace UnityEngine
 
             var now = new HashSet<(Collider, Collider)>();
             var boxes = live.Select(c => c.bounds).ToArray();
-            var bodies = live.Select(c => c.attachedRigidbody).ToArray();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                 {
@@ -234,8 +223,7 @@ namespace UnityEngine
             if (!trigger)
             {
                 var p = other.bounds.ClosestPoint(self.bounds.center);
-                var n = (self.bounds.center - p).normalized;
-                arg = new Collision { collider = other, contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = self, otherCollider = other } } };
+                arg = new Collision { collider = other, contacts = new[] { new ContactPoint { point = p } } };
             }
             string msg = (trigger ? "OnTrigger" : "OnCollision") + phase;
             var targets = self.m_go.m_comps.OfType<MonoBehaviour>().ToList();

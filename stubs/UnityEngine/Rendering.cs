@@ -165,10 +165,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> p = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; renderQueue = source.renderQueue; name = source.name; p = new Dictionary<string, object>(source.p); }
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         T Get<T>(string key, T fallback = default(T)) { object v; return p.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
         public bool HasProperty(string propertyName) { return p.ContainsKey(propertyName); }
@@ -243,12 +241,11 @@ namespace UnityEngine
         public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
 
         /// <summary>pivot is given as a fraction of the rect (0.5, 0.5 is the centre).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default(Vector4))
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border };
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
         }
     }
 
@@ -266,7 +263,6 @@ namespace UnityEngine
     public sealed class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     /// <summary>
@@ -290,7 +286,7 @@ namespace UnityEngine
                 foreach (var c in FindObjectsOfType<Camera>())
                 {
                     if (!c.isActiveAndEnabled) continue;
-                    if (c.tag == "MainCamera" || c.name == "MainCamera") return c;
+                    if (c.tag == "MainCamera") return c;
                     if ((object)first == null) first = c;
                 }
                 return first;

@@ -9,11 +9,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3;
         public static float time { get; internal set; }
-        public static float fixedTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1;
     }
@@ -29,7 +25,6 @@ namespace UnityEngine
     public static class Input
     {
         internal static HashSet<KeyCode> held = new(), down = new(), up = new(), pendDown = new(), pendUp = new(), tapped = new();
-        internal static List<Touch> touchList = new();
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
@@ -37,8 +32,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static Vector3 mousePosition { get; internal set; }
-        public static int touchCount => touchList.Count;
-        public static Touch GetTouch(int i) => touchList[i];
+        public static int touchCount => 0;
+        public static Touch GetTouch(int i) => throw new ArgumentOutOfRangeException(nameof(i));
 
         /// <summary>Turns the presses and releases queued since the last frame into this frame's edges.</summary>
         internal static void NextFrame()
@@ -64,7 +59,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static string persistentDataPath { get; internal set; } = "";
         public static string streamingAssetsPath { get; internal set; } = "";
-        public static string dataPath { get; internal set; } = "";
         public static bool isEditor { get; internal set; }
         public static bool isPlaying => true;
         public static RuntimePlatform platform => isEditor ? RuntimePlatform.LinuxEditor : RuntimePlatform.LinuxPlayer;
@@ -92,10 +86,7 @@ namespace UnityEngine
             Application.RaiseLog(text, stack, type);
         }
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogException(Exception e) => LogException(e, null);
         public static void LogException(Exception e, Object context)
         {
             string text = e.GetType().Name + ": " + e.Message;

@@ -38,7 +38,6 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
         public virtual bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public virtual void SetAllDirty() { }
         public virtual void SetVerticesDirty() { }
     }
 
@@ -88,7 +87,6 @@ namespace UnityEngine.UI
             bool wrap = horizontalOverflow == HorizontalWrapMode.Wrap && width > 0;
             return Lines.Sum(l => wrap ? Math.Max(1, (int)Math.Ceiling(LineWidth(l, size) / width)) : 1) * size * lineSpacing;
         }
-        public virtual float preferredWidth { get { return Lines.Select(l => LineWidth(l, fontSize)).DefaultIfEmpty().Max(); } }
         public virtual float preferredHeight { get { return Height(fontSize, RectWidth); } }
 
         /// <summary>Its fontSizeUsedForBestFit is the largest size from resizeTextMaxSize down whose text fits the rect's height.</summary>
@@ -180,18 +178,14 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
-        float m_Value;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float value { get { return m_Value; } set { if (m_Value != value) { m_Value = value; onValueChanged.Invoke(value); } } }
     }
 
     /// <summary>Setting a new value invokes onValueChanged with it.</summary>
     public class Scrollbar : Selectable
     {
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        float m_Value;
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
-        public float value { get { return m_Value; } set { if (m_Value != value) { m_Value = value; onValueChanged.Invoke(value); } } }
     }
 
     /// <summary>Setting a new text invokes onValueChanged (also reached as the obsolete onValueChange) with it.</summary>
