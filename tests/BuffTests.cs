@@ -18,7 +18,7 @@ public class BuffTests : IDisposable
     /// <summary>
     /// A hit box of by's attack on on's body, as the throwables make them.
     /// </summary>
-    static void Hit(CharaCtl by, CharaCtl on)
+    internal static void Hit(CharaCtl by, CharaCtl on)
     {
         ColliderCtl.Create(on.shapeCollider.bounds.center, 0.2f, by.GetAtkBoxEventInfo(new CharaCtl.AtkBoxEventParamsInfo("FireBreak")));
         Frames(2);
@@ -54,6 +54,12 @@ public class BuffTests : IDisposable
         Assert.Equal(hp, chara.info.hp);
         Frames(2);
         Assert.True(shield == null);
+        // One that runs out unbroken takes its light with it.
+        shield = BuffCtl.Create(chara, "Shield", 1, 1);
+        Assert.NotNull(chara.transform.Find("DivineShield(Clone)"));
+        Frames(70);
+        Assert.True(shield == null);
+        Assert.Null(chara.transform.Find("DivineShield(Clone)"));
         BuffCtl.Create(enemy, "Bleedy", 1, 5);
         hp = enemy.info.hp;
         Hit(chara, enemy);

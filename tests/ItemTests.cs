@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -181,9 +182,14 @@ public class ItemTests : IDisposable
     public void TheEldersTaskCountsDissimilatedKillsAndGivesAttack()
     {
         var chara = StartRun();
-        OpenRoom(chara, MapNodeCtl.Type.NPC, "Elder");
+        var elder = OpenRoom(chara, MapNodeCtl.Type.NPC, "Elder");
         float atk = chara.info.atk;
         StartTests.Run("frames 70", "key J", "frames 60");
+        // A second talk finds the task taken.
+        elder.PickUpByChara(chara, -1);
+        StartTests.Run("frames 2");
+        Assert.Contains("我会好好完成该做的事情的！", Commands.Show());
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<TaskLabelCtl>());
         var team2 = BattlePanelCtl.lastBattlePanel.team2;
         for (int i = 0; i < 11; i++)
         {
@@ -197,5 +203,31 @@ public class ItemTests : IDisposable
         }
         Assert.DoesNotContain("TaskLabel", Commands.Show());
         Assert.Equal(atk + 5, chara.info.atk);
+    }
+
+    [Fact]
+    public void WornPiecesFreezeTheHitEnemyCountOnlyConversionsAndComeOffClean()
+    {
+        var chara = StartRun();
+        var enemy = BattlePanelCtl.lastBattlePanel.team2.CreateChara(chara.transform.position + Vector3.right * 3, "Slime", true);
+        var nearest = BattlePanelCtl.lastBattlePanel.team2.CreateChara(chara.transform.position - Vector3.right, "Slime", true);
+        StartTests.Run("frames 40");
+        // The ice pendant freezes through the enemy it hits, not the nearest one its wearer's AI aims at.
+        chara.DressUpEquip("IcePendant", 0);
+        BuffCtl.Create(enemy, "Frozen", 1, 10);
+        BuffTests.Hit(chara, enemy);
+        Assert.True(enemy.GetBuff("Frozen").isMaxLevel);
+        Assert.False(nearest.HasBuff("Frozen"));
+        // A skeleton's hit that is no shield attack leaves the skeleton shield's one conversion free.
+        var shield = chara.DressUpEquip("SkeletonShield", 0).itemBase.constructorObj;
+        enemy.charaTag = "Skeleton Soldier";
+        BuffTests.Hit(enemy, chara);
+        Assert.Equal(0, shield.GetType().GetField("count", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shield));
+        // Taking off the ice band takes back its 150 max health.
+        float maxHp = chara.info.maxHp;
+        var band = chara.DressUpEquip("IceBand", 0);
+        Assert.Equal(maxHp + 150, chara.info.maxHp);
+        band.Remove(chara);
+        Assert.Equal(maxHp, chara.info.maxHp);
     }
 }

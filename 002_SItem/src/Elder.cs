@@ -39,6 +39,8 @@ namespace S.Item
 				EffectCtl.Create(charaCtl.indicatorTrs, Vector3.zero, "ParSys/BleedyAggregate").OrderBind(charaCtl.order);
 				charaCtl.aniPlayer.speedRate = 0.65f;
 			}, "effect"));
+			eventInfo.tag = "use";
+			charaCtl.aniPlayer.AddEvent(eventInfo);
 		}
 
 		protected override bool OnPickUp(EventInfo eventInfo)

@@ -22,6 +22,13 @@ namespace S.Item
             chara.info.hp = hpRate * chara.info.maxHp;
         }
 
+        protected override void OnRemove(EventInfo eventInfo)
+        {
+            float hpRate = chara.info.hpRate;
+            chara.info.maxHp -= 150;
+            chara.info.hp = hpRate * chara.info.maxHp;
+        }
+
         protected override void OnAtk(EventInfo eventInfo)
         {
             if (chara.info.sp == 0) return;

@@ -24,7 +24,7 @@ namespace S.Item
 			{
 				if (enemy.HasBuff("Frozen"))
 				{
-					BuffCtl.Create(chara.ai.enemy, "Frozen", 5, 10);
+					BuffCtl.Create(enemy, "Frozen", 5, 10);
 				}
 			}
 		}

@@ -38,11 +38,11 @@ namespace S.Item
         {
             if (count < 1)
             {
-                count++;
                 CharaCtl enemy = eventInfo.GetParams<CharaCtl>(1);
                 CharaCtl srcChara = eventInfo.GetParams<CharaCtl>(4);
                 if (srcChara.aniPlayer.preAniName.Contains("Shield") && enemy.charaTag.Contains("Skeleton Soldier"))
                 {
+                    count++;
                     srcChara.teamManagerCtl.charaList.Add(enemy);
                     enemy.info.team = srcChara.info.team;
                     enemy.ai.enemy = null;

@@ -15,6 +15,10 @@ namespace S.Skill
             par = effect.transform.Find("Par").GetComponent<ParticleSystem>();
             OnChangeLevel();
         }
+        protected override void OnEnd()
+        {
+            if (effect != null) GameObject.Destroy(effect.gameObject);
+        }
         private EffectCtl effect;
         private ParticleSystem par;
         private float changeTime;
