@@ -220,4 +220,114 @@ public class SerializeTests
         btn.onClick.Invoke();
         Assert.Equal(1, clicks);
     }
+    static SerializeAnimationClipInfo MoveClip(string name, float length)
+    {
+        var clip = new SerializeAnimationClipInfo { name = name, length = length, frameRate = 30 };
+        clip.pathNameList.Add("Body");
+        clip.curves.Add(new SerializeAnimationCurveInfo(new AnimationCurve(new Keyframe(0, 0, 2, 2), new Keyframe(length, 2 * length, 2, 2)), 0, null, ((int)TransformType.PositionX).ToString()));
+        return clip;
+    }
+
+    [Fact]
+    public void PlayerStartsAFrameAndTheEndTagAtTheirTime()
+    {
+        IdleGameManager();
+        var go = new GameObject("Chara");
+        new GameObject("Body").transform.SetParent(go.transform);
+        var player = go.AddComponent<SerializeAnimationPlayer>();
+        player.orgAniClipList.Add(MoveClip("blink", 0.5f));
+        player.orgAniClipList.Add(MoveClip("move", 2));
+        EngineLoop.RunFrame(0.02f);
+        player.PlayWithFrame("move", 45);
+        Assert.Equal(1.5f, player.playTimer, 3);
+        player.Play("blink");
+        player.PlayAniWithTag("move", "end");
+        Assert.Equal(2f, player.playTimer, 3);
+    }
+
+    [Fact]
+    public void BuiltClipKeepsItsEvents()
+    {
+        var info = MoveClip("move", 1);
+        info.events.Add(new SerializeAnimationEventInfo { stringParameter = "event hit", time = 0.5f });
+        var events = info.NewAnimationClip().events;
+        Assert.Equal(("event hit", 0.5f), (events[0].stringParameter, events[0].time));
+    }
+
+    [Fact]
+    public void CurvesDriveAPropertyAColliderFlagAndAnImageSprite()
+    {
+        EngineLoop.Reset();
+        var root = new GameObject("Root");
+        var part = new GameObject("Part");
+        part.transform.SetParent(root.transform);
+        var audio = part.AddComponent<AudioSource>();
+        var box = part.AddComponent<BoxCollider>();
+        var image = part.AddComponent<UnityEngine.UI.Image>();
+        var volume = new SerializeRealTimeAnimationCurveBind(root, typeof(AudioSource), "Part", "volume");
+        volume.SetValue(0.25f);
+        Assert.Equal((0.25f, (object)0.25f), (audio.volume, volume.GetValue()));
+        new SerializeRealTimeAnimationCurveBind(root, typeof(BoxCollider), "Part", "m_Enabled").SetValue(0f);
+        Assert.False(box.enabled);
+        var spt = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        new SerializeRealTimeAnimationCurveBind(root, typeof(UnityEngine.UI.Image), "Part", "m_Sprite").SetValue(spt);
+        Assert.Same(spt, image.sprite);
+    }
+
+    [Fact]
+    public void ButtonKeepsItsSpriteStateWithUnsetSpritesThroughBytes()
+    {
+        EngineLoop.Reset();
+        var pressed = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        SerializeHelp.AddResObj("LocalResources/Sprite/ser-pressed.spt", pressed);
+        var button = new GameObject("A").AddComponent<UnityEngine.UI.Button>();
+        button.spriteState = new UnityEngine.UI.SpriteState { pressedSprite = pressed };
+        var copy = new GameObject("B").AddComponent<UnityEngine.UI.Button>();
+        new SerializeUIButtonInfo(new List<byte>(new SerializeUIButtonInfo(button).GetBytes())).ReadValue(copy);
+        Assert.Same(pressed, copy.spriteState.pressedSprite);
+        Assert.Null(copy.spriteState.disabledSprite);
+    }
+
+    [Fact]
+    public void EventTriggerPassesAToggleValueToItsHandlers()
+    {
+        EngineLoop.Reset();
+        var go = new GameObject("Toggle0");
+        var toggle = go.AddComponent<UnityEngine.UI.Toggle>();
+        var set = go.AddComponent<SerializeEventTrigger>();
+        bool on = false;
+        set.AddEvent(set, (Action<bool>)(v => on = v));
+        EngineLoop.RunFrame(0.02f);
+        toggle.onValueChanged.Invoke(true);
+        Assert.True(on);
+    }
+
+    [Fact]
+    public void EmitterKeepsItsParticlesVelocityThroughBytes()
+    {
+        EngineLoop.Reset();
+        var epe = new GameObject("A").AddComponent<EllipsoidParticleEmitter>();
+        epe.particles = new[] { new Particle { position = Vector3.one, velocity = new Vector3(0, 2, 0) } };
+        var back = new GameObject("B").AddComponent<EllipsoidParticleEmitter>();
+        new SerializeEllipsoidParticleEmitterInfo(new List<byte>(new SerializeEllipsoidParticleEmitterInfo(epe).GetBytes())).ReadValue(back);
+        Assert.Equal(new Vector3(0, 2, 0), back.particles[0].velocity);
+    }
+
+    [Fact]
+    public void ParticlesFollowTheirScaleCurveAndReleaseTheirMesh()
+    {
+        EngineLoop.Reset();
+        var sps = SerializeParticleSystem.Create(new GameObject("Sparks"));
+        sps.count = 1;
+        sps.launch = false;
+        sps.minLifeTime = sps.maxLifeTime = 0.2f;
+        sps.scaleCurve = new AnimationCurve(new Keyframe(0, 0.5f, 0, 0), new Keyframe(1, 0.5f, 0, 0));
+        EngineLoop.RunFrame(0.02f);
+        var p = sps.particleList[0];
+        for (int i = 0; i < 5; i++) EngineLoop.RunFrame(0.02f);
+        Assert.Equal(0.5f, p.scale.x, 3);
+        for (int i = 0; i < 10 && sps.particleList.Count > 0; i++) EngineLoop.RunFrame(0.02f);
+        Assert.Empty(sps.particleList);
+        Assert.True(p.mesh == null);
+    }
 }

@@ -350,7 +350,7 @@ public class SerializeAnimationPlayer : MonoScriptBase
         }
         else if (startTag == "end")
         {
-            if (!this.Play(ani, playMaxTime))
+            if (!this.Play(ani, 1))
             {
                 return;
             }

@@ -217,6 +217,15 @@ public class SerializeEventTrigger : BaseCtl
                     EventCall(value);
                 });
             }
+            else if (type == typeof(Toggle))
+            {
+                Toggle toggle = (Toggle)uiBehavior;
+
+                toggle.onValueChanged.AddListener((value) =>
+                {
+                    EventCall(value);
+                });
+            }
         }
     }
 }

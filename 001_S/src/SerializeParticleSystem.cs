@@ -59,8 +59,8 @@ public class SerializeParticleSystem : MonoBehaviour
             }
 
             mesh.colors = colors;
-            scale = scale * bind.scaleCurve.Evaluate(lifeRate);
-            scale += addScale * deltaTime;
+            scale = bind.scale * bind.scaleCurve.Evaluate(lifeRate);
+            scale += addScale * lifeTimer;
 
             if (this.localState)
             {
@@ -277,6 +277,7 @@ public class SerializeParticleSystem : MonoBehaviour
                 }
                 else
                 {
+                    Destroy(p.mesh);
                     particleList.RemoveAt(i);
                     i--;
                 }

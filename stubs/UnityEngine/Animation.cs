@@ -19,6 +19,7 @@ namespace UnityEngine
         readonly Dictionary<string, AnimationCurve> m_Curves = new Dictionary<string, AnimationCurve>();
         public float frameRate { get; set; } = 60;
         public WrapMode wrapMode { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
         public float length { get { return m_Curves.Values.Select(c => c.keys.Length > 0 ? c.keys[c.keys.Length - 1].time : 0).DefaultIfEmpty().Max(); } }
 
         /// <summary>A null curve removes the one set for that path, type and property.</summary>

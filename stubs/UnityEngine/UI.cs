@@ -172,7 +172,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable { }
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+    }
 
     /// <summary>Setting a new value invokes onValueChanged with it.</summary>
     public class Slider : Selectable

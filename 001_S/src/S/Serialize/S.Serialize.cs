@@ -400,9 +400,10 @@ namespace S.Serialize
             rotation = particle.rotation;
             size = particle.size;
             startEnergy = particle.startEnergy;
+            velocity = particle.velocity;
         }
 
-        public void ReadValue(Particle particle)
+        public void ReadValue(ref Particle particle)
         {
             particle.angularVelocity = angularVelocity;
             particle.color = color;
@@ -411,6 +412,7 @@ namespace S.Serialize
             particle.rotation = rotation;
             particle.size = size;
             particle.startEnergy = startEnergy;
+            particle.velocity = velocity;
         }
 
         public Particle NewParticle()
@@ -423,6 +425,7 @@ namespace S.Serialize
             particle.rotation = rotation;
             particle.size = size;
             particle.startEnergy = startEnergy;
+            particle.velocity = velocity;
             return particle;
         }
     }

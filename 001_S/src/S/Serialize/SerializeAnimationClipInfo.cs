@@ -351,6 +351,7 @@ namespace S.Serialize
 			{
 				aniEvents[i] = events[i].NewAnimationEvent();
 			}
+			clip.events = aniEvents;
 			for (int i = 0; i < curves.Count; i++)
 			{
 				string path = pathNameList[curves[i].pathID];

@@ -207,7 +207,14 @@ namespace S.Serialize
 			}else if(valueType==ValueType.Sprite)
 			{
 				SpriteRenderer spr=bind as SpriteRenderer;
-				spr.sprite=(Sprite)obj;
+				UnityEngine.UI.Image img=bind as UnityEngine.UI.Image;
+				if(spr!=null)
+				{
+					spr.sprite=(Sprite)obj;
+				}else if(img!=null)
+				{
+					img.sprite=(Sprite)obj;
+				}
 				
 			}else if(valueType==ValueType.RDEnabled)
 			{	
@@ -220,6 +227,11 @@ namespace S.Serialize
 				Behaviour beh=bind as Behaviour;
 				float toF=(float)obj;
 				beh.enabled=toF!=0;
+			}else if(valueType==ValueType.Enabled)
+			{
+				// Neither Behaviour nor Renderer, such as a Collider: its enabled property is set by name.
+				float toF=(float)obj;
+				bind.GetType().GetProperty("enabled").SetValue(bind,toF!=0,null);
 			}else if(valueType==ValueType.SizeDeltaX)
 			{
 				RectTransform rtr=bind as RectTransform;
@@ -246,8 +258,8 @@ namespace S.Serialize
 			}else if(valueType==ValueType.Other&&bind!=null&&field!=null)
 			{
 				float floatValue=(float)obj;
-				// Bool fields treat nonzero as true; any other field receives the float itself, so
-				// the field's type must accept a float.
+				// Bool members treat nonzero as true; any other member receives the float itself, so
+				// the member's type must accept a float.
 				if(field.FieldType==typeof(bool))
 				{
 					field.SetValue(bind,floatValue!=0);
@@ -255,10 +267,20 @@ namespace S.Serialize
 				{
 					field.SetValue(bind,floatValue);
 				}
+			}else if(valueType==ValueType.Other&&bind!=null&&property!=null)
+			{
+				float floatValue=(float)obj;
+				if(property.PropertyType==typeof(bool))
+				{
+					property.SetValue(bind,floatValue!=0,null);
+				}else
+				{
+					property.SetValue(bind,floatValue,null);
+				}
 			}
 		}
 		/// <summary>
-		/// Returns a bool for the active and flip kinds, the raw field value for Other, and null
+		/// Returns a bool for the active and flip kinds, the raw field or property value for Other, and null
 		/// for every other kind or when the target is missing.
 		/// </summary>
 		public object GetValue()
@@ -289,6 +311,9 @@ namespace S.Serialize
 			}else if(valueType==ValueType.Other&&bind!=null&&field!=null)
 			{
 				return field.GetValue(bind);
+			}else if(valueType==ValueType.Other&&bind!=null&&property!=null)
+			{
+				return property.GetValue(bind,null);
 			}
 			return null;
 		}

@@ -13,6 +13,7 @@ namespace S.Serialize
 		}
 		public SerializeResObjectInfo(Object obj)
 		{
+			if (obj == null) return;
 			this.typeName = obj.GetType().FullName;
 			this.path = SerializeHelp.GetResObjectRelativePath(obj);
 		}

@@ -18,11 +18,12 @@ namespace S.Serialize
 			this.highlightedSprite = new SerializeResObjectInfo(spriteState.highlightedSprite);
 			this.pressedSprite = new SerializeResObjectInfo(spriteState.pressedSprite);
 		}
-		public void ReadValue(SpriteState spriteState)
+		public SpriteState ReadValue(SpriteState spriteState)
 		{
 			spriteState.disabledSprite = disabledSprite.ReadValue<Sprite>();
 			spriteState.highlightedSprite = highlightedSprite.ReadValue<Sprite>();
 			spriteState.pressedSprite = pressedSprite.ReadValue<Sprite>();
+			return spriteState;
 		}
 	}
 }

@@ -305,7 +305,7 @@ namespace S.Serialize
             button.interactable = interactable;
             button.transition = (Selectable.Transition)transition;
             colors.ReadValue(button);
-            spriteState.ReadValue(button.spriteState);
+            button.spriteState = spriteState.ReadValue(button.spriteState);
             Navigation nav = new Navigation();
             nav.mode = (Navigation.Mode)navigationMode;
             button.navigation = nav;
