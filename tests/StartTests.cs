@@ -135,6 +135,115 @@ public class StartTests : IDisposable
         Assert.Equal(new[] { "匹配模式", "关卡模式" }, logs.FindAll(l => l.EndsWith("模式")));
     }
 
+    [Fact]
+    public void LoadingPassesOverFilesWithoutALoader()
+    {
+        string dir = NewData();
+        File.AppendAllText(Path.Combine(dir, "version.res"), "Res/LocalResources/Prefab/UI/Title.spt\n");
+        Boot(dir);
+        Assert.Contains("TitlePanel(Clone)", Commands.Show());
+    }
+
+    [Fact]
+    public void GroupsKeysAndTimeScaleOnTheTitle()
+    {
+        Boot(NewData());
+        // The selected last button removed, Chose presses the new last one.
+        var group = new ButtonGroupCtl();
+        int hit = -1;
+        for (int i = 0; i < 3; i++) { int n = i; ButtonCtl.Create(e => hit = n, group); }
+        group.index = 2;
+        group.Remove(2);
+        group.Chose();
+        Run("frames 10");
+        Assert.Equal(1, hit);
+
+        // KeyUp is true in the frame of the release only, and not for a locked key.
+        var p = GameManager.player1Ctl;
+        Run("hold I", "frames 40");
+        Assert.False(p.KeyUp(KeyEnum.Backpack));
+        Run("release I", "frames 1");
+        Assert.True(p.KeyUp(KeyEnum.Backpack));
+        Run("frames 1");
+        Assert.False(p.KeyUp(KeyEnum.Backpack));
+        p.AddLockKey(KeyEnum.Backpack);
+        Run("key I", "frames 1");
+        Assert.False(p.KeyUp(KeyEnum.Backpack));
+        p.UnLockKey(KeyEnum.Backpack);
+
+        // Time recovers to 1 after a slow-motion lock, and the next lock holds again.
+        GameManager.instance.SetWorldTimeScale(0.1f, null, 2);
+        Run("frames 300");
+        Assert.Equal(1, Game.worldTimeScale);
+        GameManager.instance.SetWorldTimeScale(1, null, 2);
+        Run("frames 10");
+        Assert.Equal(0, Game.worldTimeScale);
+    }
+
+    [Fact]
+    public void SceneObjectsFollowTheirTargetsInPlace()
+    {
+        Boot(NewData());
+        // A bound bar hides while its target is inactive and shows again when it returns.
+        var target = new GameObject("Target");
+        var bar = ValueBarCtl.Create("HpBar");
+        bar.bindCtl.bindTransform = target.transform;
+        target.SetActive(false);
+        Run("frames 2");
+        Assert.False(bar.GetComponent<Image>().enabled);
+        target.SetActive(true);
+        Run("frames 2");
+        Assert.True(bar.gameObject.activeSelf && bar.GetComponent<Image>().enabled);
+
+        // A sprite mesh stays where it was put; a layer keeps its x offset; the indicator keeps one mesh.
+        var sprite = new GameObject("Sprite").AddComponent<SpriteMeshCtl>();
+        var layer = new GameObject("Layer").AddComponent<ProspectCtl>();
+        layer.transform.SetParent(target.transform);
+        target.transform.position = new Vector3(2, 0, 0);
+        layer.rate = 0.5f;
+        layer.orgPosition = new Vector3(1, 0, 0);
+        var filter = new GameObject("Range").AddComponent<MeshFilter>();
+        filter.gameObject.AddComponent<RangeIndicator>();
+        Run("frames 5");
+        var mesh = filter.sharedMesh;
+        Run("frames 5");
+        Assert.Equal(Vector3.zero, sprite.transform.position);
+        Assert.Equal(2, layer.transform.position.x);
+        Assert.Same(mesh, filter.sharedMesh);
+
+        // A control bound to another object's collider sees a pointer over that collider.
+        var cam = GameManager.mainCamera;
+        var box = new GameObject("Box").AddComponent<BoxCollider>();
+        box.transform.position = cam.ScreenToWorldPoint(new Vector3(0, 0, 10));
+        var ctl = new GameObject("Ctl").AddComponent<BaseCtl>();
+        ctl.Bind(cam, box);
+        Assert.True(ctl.ColliderOverlapPosition);
+    }
+
+    [Fact]
+    public void DictionaryListStartsEachForeachAtTheFirstEntry()
+    {
+        var d = new DictionaryList<string, int>();
+        d.Add("a", 1);
+        d.Add("b", 2);
+        d.Add("c", 3);
+        foreach (var v in d) if (v == 2) break;
+        Assert.Equal(new[] { 1, 2, 3 }, new List<int>(d).ToArray());
+    }
+
+    [Fact]
+    public void ShopPoolHoldsEachItemOnceAndNoCoin()
+    {
+        MapPanelCtl.itemsPool = new ObjectPool<string>();
+        MapPanelCtl.itemsNoGoldPool = new ObjectPool<string>();
+        MapPanelCtl.DistributionPool();
+        MapPanelCtl.DistributionPool();
+        var names = MapPanelCtl.itemsNoGoldPool.list.ConvertAll(i => i.obj);
+        Assert.Equal(MapPanelCtl.itemsPool.list.Count - 1, names.Count);
+        Assert.DoesNotContain("Coin", names);
+        Assert.Contains("Barbecue", names);
+    }
+
     /// <summary>
     /// Standard input that stays open after the script, so only the game's quit ends the program.
     /// </summary>

@@ -112,7 +112,7 @@ public class BaseCtl : MonoBehaviour {
                 RaycastHit result = new RaycastHit();
                 Ray ray = bindCamera.ScreenPointToRay(position);
                 if(collider3D.Raycast(ray,out result,100f)) {
-                    if(result.collider.gameObject.GetInstanceID() == gameObject.GetInstanceID()) {
+                    if(result.collider.gameObject.GetInstanceID() == collider3D.gameObject.GetInstanceID()) {
                         return true;
                     }
                 }

@@ -115,8 +115,8 @@ public class ButtonGroupCtl
     }
 
     /// <summary>
-    /// Later buttons shift down by one. The selection is not moved, except that it is cleared when
-    /// the list becomes empty.
+    /// Later buttons shift down by one. The selection is not moved, except that it falls back to the
+    /// new last button when it was on the removed last one, and is cleared when the list becomes empty.
     /// </summary>
     public void Remove(int index)
     {
@@ -125,8 +125,8 @@ public class ButtonGroupCtl
         for (int i = index; i < group.Count; i++)
             group[i].index--;
 
-        if (group.Count == 0)
-            this.index = -1;
+        if (this.index > group.Count - 1)
+            this.index = group.Count - 1;
     }
 
     public void Remove(ButtonCtl buttonCtl)

@@ -45,7 +45,7 @@ public class DictionaryList<Tkey, TValue> : IEnumerator, IEnumerable, IEnumerato
         index = -1;
     }
 
-    void IDisposable.Dispose() { }
+    void IDisposable.Dispose() { index = -1; }
 
     object IEnumerator.Current { get { return list[index].value; } }
     TValue IEnumerator<TValue>.Current { get { return list[index].value; } }

@@ -403,8 +403,9 @@ public class GameManager : NetSeniorSender
             return;
         }
         Game.worldTimeScale = Mathf.LerpUnclamped(Game.worldTimeScale, 1, Time.deltaTime * recoveryWorldTimeScaleSpeed);
-        if (Game.worldTimeScale == 1)
+        if (Game.worldTimeScale > 0.99f)
         {
+            Game.worldTimeScale = 1;
             recoveryWorldTimeScaleState = false;
         }
     }
@@ -614,7 +615,7 @@ public class GameManager : NetSeniorSender
                 {
                     LoadAssetBundle(Game.persistentDataPathUrl + "/" + keyInfo.path, resDic, keyInfo, eventInfo, new EventInfo((EventInfo e) =>
                     {
-                        string objKey = typeof(Material).FullName + "/" + path;
+                        string objKey = typeof(Font).FullName + "/" + path;
                         Font font = e.GetInvokeParams<Font>(2);
                         SerializeHelp.AddResObjForKey(objKey, font);
                         Debug.Log(font.name);
@@ -702,6 +703,10 @@ public class GameManager : NetSeniorSender
                         SerializeHelp.prefabInfoDic[path] = infoInfo;
                         CheckResourcesLoaded(resDic, _keyInfo, _eventInfo);
                     }, string.Empty, keyInfo, eventInfo));
+                }
+                else
+                {
+                    CheckResourcesLoaded(resDic, keyInfo, eventInfo);
                 }
             }
             else if (keyInfo.resType == ResType.StreamRoot)

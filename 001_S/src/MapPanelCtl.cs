@@ -264,9 +264,13 @@ public class MapPanelCtl : PanelCtl
             itemsPool.Add("Fruit",  20);
             itemsPool.Add("Barbecue", 60);
         }
-        for (int i = 0; i < itemsPool.list.Count-1; i++)
+        if (itemsNoGoldPool.list.Count == 0)
         {
-            itemsNoGoldPool.Add(itemsPool.list[i].obj, itemsPool.list[i].weight);
+            for (int i = 0; i < itemsPool.list.Count; i++)
+            {
+                if (itemsPool.list[i].obj != "Coin")
+                    itemsNoGoldPool.Add(itemsPool.list[i].obj, itemsPool.list[i].weight);
+            }
         }
         
         if (enemyPool.list.Count == 0)

@@ -191,10 +191,14 @@ public class PlayerControler : NetWorkBehavior
     /// <returns></returns>
     public bool KeyUp(KeyEnum key)
     {
+        if (lockKeyList.Contains(key))
+        {
+            return false;
+        }
         KeyState state = keyList.Find(keyState => keyState.keyEnum == key);
         if (state != null)
         {
-            return !state.down;
+            return Input.GetKeyUp(state.keyCode);
         }
         return false;
     }

@@ -8,7 +8,7 @@ public class ProspectCtl : MonoBehaviour {
 
     public Vector3 orgPosition;
 
-    void OnAwake() {
+    void Awake() {
         if (Game.isEditor && !Game.isPlaying) {
             orgPosition = transform.position;
         }
@@ -17,7 +17,7 @@ public class ProspectCtl : MonoBehaviour {
     void Update() {
         if (transform.parent != null) {
             Vector3 mv = orgPosition;
-            mv.x = transform.parent.transform.position.x * rate;
+            mv.x = orgPosition.x + transform.parent.transform.position.x * rate;
             mv.y = orgPosition.y + transform.parent.transform.position.y * rate;
             transform.position = mv;
         }

@@ -93,6 +93,7 @@ public class RangeIndicator : MonoBehaviour {
 
     class SectorMeshCreator {
         private RangeIndicator rangeIndicator;
+        private Mesh mesh = new Mesh();
 
         public SectorMeshCreator(RangeIndicator rangeIndicator) {
             this.rangeIndicator = rangeIndicator;
@@ -115,7 +116,8 @@ public class RangeIndicator : MonoBehaviour {
         }
 
         private Mesh CreateLineMesh() {
-            Mesh mesh = new Mesh();
+            Mesh mesh = this.mesh;
+            mesh.Clear();
             // 生成顶点
             Vector3[] vertexes = new Vector3[4];
 
@@ -161,7 +163,8 @@ public class RangeIndicator : MonoBehaviour {
         /// 生成扇形图
         /// </summary>
         private Mesh CreateCircleMesh() {
-            Mesh mesh = new Mesh();
+            Mesh mesh = this.mesh;
+            mesh.Clear();
             // 生成顶点
             Vector3[] vertexes = new Vector3[3 + rangeIndicator.segments - 1];
             //起始坐标为挂载类的世界坐标

@@ -160,7 +160,6 @@ public class SpriteMeshCtl : MonoBehaviour
 
     private void Update()
     {
-        this.transform.position += new Vector3(0, GameHelp.Random(-1f, 1f) * Time.deltaTime, 0);
         if (this._mesh != this.mesh)
         {
             this._mesh = this.mesh;

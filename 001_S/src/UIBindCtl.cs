@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 [ExecuteInEditMode]
 public class UIBindCtl : MonoScriptBase
@@ -44,8 +45,8 @@ public class UIBindCtl : MonoScriptBase
     {
         if (bind != null)
         {
-            this.gameObject.SetActive(this.bind.gameObject.activeSelf);
-            if (this.gameObject.activeSelf)
+            foreach (var graphic in GetComponentsInChildren<Graphic>()) graphic.enabled = this.bind.gameObject.activeSelf;
+            if (this.bind.gameObject.activeSelf)
             {
                 var v3 = Vector3.zero;
                 if (anthorType == AnthorType.Top)
@@ -65,8 +66,8 @@ public class UIBindCtl : MonoScriptBase
         }
         else if (bindTransform != null)
         {
-            this.gameObject.SetActive(this.bindTransform.gameObject.activeSelf);
-            if (this.gameObject.activeSelf)
+            foreach (var graphic in GetComponentsInChildren<Graphic>()) graphic.enabled = this.bindTransform.gameObject.activeSelf;
+            if (this.bindTransform.gameObject.activeSelf)
             {
                 RenewAim(this.bindTransform.position);
             }
