@@ -10,11 +10,11 @@ public class Polygon2D
     /// <summary>
     /// 角度转换弧度
     /// </summary>
-    public const float AngToRad = 180.0f / PI;
+    public const float AngToRad = PI / 180.0f;
     /// <summary>
     /// 弧度转换角度
     /// </summary>
-    public const float RadToAng = PI / 180.0f;
+    public const float RadToAng = 180.0f / PI;
     /// <summary>
     /// π
     /// </summary>
@@ -97,13 +97,9 @@ public class Polygon2D
             {
                 float a = (float)Math.Atan2(y, x);
 
-                if (x < 0)
+                if (a < 0)
                 {
-                    a = PI - a;
-                }
-                if (y < 0)
-                {
-                    a = PI2 - a;
+                    a += PI2;
                 }
                 return a;
             }
@@ -131,11 +127,11 @@ public class Polygon2D
             float r2 = (b - this).radian;
             float r3 = r2 - r1;
 
-            bool less = r3 < 0;
-            if (r3 > PI)
+            if (Abs(r3) > PI)
             {
                 r3 = PI2 - Abs(r3);
             }
+            bool less = r3 < 0;
             if (less)
             {
                 r3 = -r3;
@@ -355,18 +351,17 @@ public class Polygon2D
             float s = line.b.x - line.a.x;
             if (k != 0 || s != 0)
             {
-                float k2 = (b.y - a.y) / k;
-                float s2 = (line.b.y - line.a.y) / s;
-                float z = k2 - s2;
+                float k2 = b.y - a.y;
+                float s2 = line.b.y - line.a.y;
+                float z = k * s2 - k2 * s;
 
                 if (z != 0)
                 {
-                    float x1 = Max(a.x, b.x);
-                    float y1 = Max(a.y, b.y);
-                    float x2 = Max(line.a.x, line.b.x);
-                    float y2 = Max(line.a.y, line.b.y);
-                    point.x = (y2 - y1 - s2 * x2 + k2 * x1) / z;
-                    point.y = Abs((k2 * s2 * (x1 - x2) + k2 * y2 - s2 * y1) / z);
+                    Point d = line.a - a;
+                    float t = (d.x * s2 - d.y * s) / z;
+                    float u = (d.x * k2 - d.y * k) / z;
+                    point.x = a.x + k * t;
+                    point.y = a.y + k2 * t;
 
                     Rect r1 = new Rect(a, b);
                     Rect r2 = new Rect(line.a, line.b);
@@ -384,11 +379,11 @@ public class Polygon2D
                     }
                     if (lineType == LineType.Ray)
                     {
-                        status1 = point.x <= x1 && point.y <= y1;
+                        status1 = t >= 0;
                     }
                     if (line.lineType == LineType.Ray)
                     {
-                        status2 = point.x <= x2 && point.y <= y2;
+                        status2 = u >= 0;
                     }
                     return status1 && status2;
 
@@ -497,6 +492,7 @@ public class Polygon2D
             }
         }
         rect = new Rect(p1.x, p1.y, p2.x, p2.y);
+        anchor = (p1 + p2) / 2;
     }
 
     /// <summary>
@@ -556,8 +552,9 @@ public class Polygon2D
             float distance = ab.distance;
             float x1 = (float)Math.Cos(newRadian) * distance;
             float y1 = (float)Math.Sin(newRadian) * distance;
-            pointList[i] = new Point(x1, y1);
+            pointList[i] = new Point(x1, y1) + anchor;
         }
+        rect = new Polygon2D(pointList).rect;
     }
 
     /// <summary>
@@ -656,6 +653,10 @@ public class Polygon2D
         }
         if (isCollison)
         {
+            if (list[list.Count - 1] == list[0])
+            {
+                list.RemoveAt(list.Count - 1);
+            }
             polyList.Add(new Polygon2D(list));
         }
     }
@@ -713,25 +714,27 @@ public class Polygon2D
                         if (line2.a.x <= point1.x || line2.b.x <= point1.x)
                         {
                             //  射线法判断 由点的交点穿过该平面交点数为奇数则点在该平面内，为偶数则相反
-                            float fenmu = (line2.b.y - line2.a.y) * (line2.b.x - line2.a.x);
+                            float fenmu = line2.b.y - line2.a.y;
                             if (fenmu != 0)
                             {
-                                status ^= (line2.a.x + (point1.y - line2.a.y) / fenmu) < point1.x;
-                            }
-                            if (collisionInfo.onlyState)
-                            {
-                                collisionInfo.AddContainsPoint(point1);
+                                status ^= (line2.a.x + (point1.y - line2.a.y) / fenmu * (line2.b.x - line2.a.x)) < point1.x;
                             }
                         }
                     }
                 }
-                if (collisionInfo.onlyState && status)
+                if (status)
                 {
-                    return true;
+                    if (collisionInfo.onlyState)
+                    {
+                        return true;
+                    }
+                    collisionInfo.AddContainsPoint(point1);
                 }
             }
         }
-        return false;
+        //  另一个多边形更窄时 它可能整个在该多边形内 由它的顶点判断
+        return collisionInfo.inrPointList.Count > 0 || collisionInfo.conPointList.Count > 0 ||
+            polygon.rect.w < rect.w && polygon.CheckCollision(this, collisionInfo);
     }
 
 }
