@@ -119,6 +119,59 @@ public class NetTests : IDisposable
         lone.ClientStart("127.0.0.1", deadPort);
         Assert.True(RunUntil(() => { lock (logs) return logs.Exists(l => l.StartsWith("TCP 连接服务器失败:127.0.0.1:" + deadPort)); }));
         Assert.False(lone.startingState);
+        // The failed attempt leaves the client free to connect again.
+        lone.ClientStart("127.0.0.1", port);
+        Assert.True(RunUntil(() => lone.startingState));
+    }
+
+    class CountReceiver : TcpPackInterFace
+    {
+        public int count;
+        public void GetTcpPackage(MsgPack pack, Socket client, IPInfo ipInfo) { count++; }
+    }
+
+    [Fact]
+    public void TcpServerFailsOnABusyPort_TurnsAwayBlockedAndSurplusClients_SplitsEveryWaitingMessage_AndDropsAClosedPeer()
+    {
+        int port = FreePort();
+        var go = new GameObject("Tcp");
+        var server = go.AddComponent<TcpCommunicator>();
+        var receiver = new CountReceiver();
+        using (var taken = new TcpListener(IPAddress.Loopback, port))
+        {
+            taken.Start();
+            server.ServerStart(port, receiver);
+            Assert.False(server.startingState);
+        }
+        server.maxCustomLimit = 1;
+        server.AddBlackListIp("127.0.0.1");
+        server.ServerStart(port, receiver);
+        Assert.True(server.startingState);
+        bool turnedAway = false;
+        var blocked = go.AddComponent<TcpCommunicator>();
+        blocked.disconnectedEvent = ip => turnedAway = true;
+        blocked.ClientStart("127.0.0.1", port);
+        Assert.True(RunUntil(() => turnedAway));
+        Assert.Equal(0, server.customCount);
+
+        server.ClearBlackList();
+        var a = go.AddComponent<TcpCommunicator>();
+        a.ClientStart("127.0.0.1", port);
+        Assert.True(RunUntil(() => a.startingState && server.customCount == 1));
+        turnedAway = false;
+        var surplus = go.AddComponent<TcpCommunicator>();
+        surplus.disconnectedEvent = ip => turnedAway = true;
+        surplus.ClientStart("127.0.0.1", port);
+        Assert.True(RunUntil(() => turnedAway));
+
+        for (int i = 0; i < 30; i++) a.TcpSend(new PublicObjectMsg(1, "m" + i));
+        // Waiting frames are all split at once, not one each tenth of a second (3 s for 30).
+        Assert.True(RunUntil(() => receiver.count == 30, 1.5));
+        IPInfo gone = null;
+        server.disconnectedEvent = ip => gone = ip;
+        a.Close();
+        Assert.True(RunUntil(() => gone != null && server.customCount == 0));
+        Assert.Equal(0, exceptions);
     }
 
     [Fact]
@@ -140,6 +193,37 @@ public class NetTests : IDisposable
         var call = new PublicObjectMsg((int)NMI.NetCall, "CharaCtl.NetFaceRate", id, -1);
         go.AddComponent<NetSeniorSender>().GetTcpPackage(new MsgPack(0, call), null, null);
         Assert.True(go.transform.localScale.x > 0);
+    }
+
+    [Fact]
+    public void AnEmptyPayloadFrameIsSplitAlone_AndIPInfoComparesWithNull()
+    {
+        var frame = new List<byte>(BitConverter.GetBytes(16));
+        frame.AddRange(BitConverter.GetBytes(7L));
+        frame.AddRange(BitConverter.GetBytes(9));
+        var buffer = new ByteBuffer(frame.ToArray());
+        Assert.Equal(9, buffer.SplitAllBuffer(false).msgID);
+        Assert.Equal(0, buffer.Count);
+
+        IPInfo none = null;
+        Assert.True(none == null);
+        Assert.False(new IPInfo("127.0.0.1", 1) == none);
+        Assert.True(none != new IPInfo("127.0.0.1", 1));
+    }
+
+    [Fact]
+    public void UdpSelfSendWithoutACallbackReturns_AndAPortPastTheRangeFailsAtOnce()
+    {
+        var c = new GameObject("C").AddComponent<UdpCommunicator>();
+        c.UdpStart(FreePort());
+        c.UdpSend(new PublicObjectMsg(1, "x"), new IPInfo("127.0.0.1", c.port), -1, false);
+
+        var d = new GameObject("D").AddComponent<UdpCommunicator>();
+        Exception thrown = null;
+        var start = new Thread(() => thrown = Record.Exception(() => d.UdpStart(65536))) { IsBackground = true };
+        start.Start();
+        Assert.True(start.Join(5000));
+        Assert.IsType<ArgumentOutOfRangeException>(thrown);
     }
 
     [Fact]

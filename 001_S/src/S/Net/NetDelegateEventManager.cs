@@ -55,7 +55,10 @@ namespace S.Net
                 }
 
                 eventInfo.eventBase.Execute ( eventInfo.objs );
-                recallEventDic.Remove ( eventInfo.recallID );
+                lock ( recallEventDic )
+                {
+                    recallEventDic.Remove ( eventInfo.recallID );
+                }
             }
         }
 
@@ -73,8 +76,11 @@ namespace S.Net
         {
             DelegateEventBase eventBase = null;
             // Returns null when the recall ID is not registered.
-            if(recallEventDic.TryGetValue(recallID,out eventBase))
-            { }
+            lock ( recallEventDic )
+            {
+                if(recallEventDic.TryGetValue(recallID,out eventBase))
+                { }
+            }
             return eventBase;
         }
 

@@ -455,7 +455,7 @@ namespace S.Net
                         {
                             int msgID = BitConverter.ToInt32 ( msgIDBytes, 0 );
 
-                            byte [ ] msgData = GetBuffer ( ref index, dataSize );
+                            byte [ ] msgData = dataSize == 0 ? new byte [ 0 ] : GetBuffer ( ref index, dataSize );
 
 
                             if ( msgData != null )
@@ -548,18 +548,19 @@ namespace S.Net
 
 
         /// <summary>
-        /// Compares address text and port. A null operand is dereferenced and throws
-        /// NullReferenceException. Equals and GetHashCode are not overridden, so collections still
-        /// compare IPInfo by reference.
+        /// Compares address text and port. Two nulls are equal, and null differs from any IPInfo.
+        /// Equals and GetHashCode are not overridden, so collections still compare IPInfo by
+        /// reference.
         /// </summary>
         public static bool operator == (IPInfo lhs, IPInfo rhs)
         {
+            if ( ReferenceEquals ( lhs, null ) || ReferenceEquals ( rhs, null ) ) return ReferenceEquals ( lhs, rhs );
             return lhs.ipAddress == rhs.ipAddress && lhs.port == rhs.port;
         }
 
         public static bool operator !=(IPInfo lhs, IPInfo rhs)
         {
-            return lhs.ipAddress != rhs.ipAddress || lhs.port != rhs.port;
+            return !( lhs == rhs );
         }
     }
 

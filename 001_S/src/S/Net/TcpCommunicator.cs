@@ -247,6 +247,8 @@ public class TcpCommunicator : PoolBase
             {
                 Msg.Log("TCP 端口绑定异常:" + port + "\n" + ex.ToString());
             }
+            tcpListener = null;
+            return;
         }
         WillStart();
         startingState = true;
@@ -275,7 +277,7 @@ public class TcpCommunicator : PoolBase
                 for (int e = 0; e < bindList.clientInfo.Count; e++)
                 {//解包相关
                     ClientInfo info = bindList.clientInfo[e];
-                    if (info.allBuffer.Count >= 16)//判断最低数据体长度为16
+                    while (info.allBuffer.Count >= 16)//判断最低数据体长度为16
                     {//拆包
                         MsgPack msgPack = info.allBuffer.SplitAllBuffer(true);
                         if (msgPack != null)
@@ -312,6 +314,7 @@ public class TcpCommunicator : PoolBase
                             {
                                 Msg.Log("无法顺利拆包：" + info.allBuffer.Count);
                             }
+                            break;
                         }
                     }
                     bool connected = info.client.Connected;
@@ -319,7 +322,7 @@ public class TcpCommunicator : PoolBase
                     {
                         if (disconnectedEvent != null)
                         {
-                            disconnectedEvent(info.client.ToIPInfo());
+                            disconnectedEvent(info.IPEndPoint.ToIPInfo());
                         }
                         Remove(e);
                     }
@@ -358,6 +361,11 @@ public class TcpCommunicator : PoolBase
                         {
                             Msg.Log("服务器过载！来自请求的用户：" + client.RemoteEndPoint.ToString());
                         }
+                        client.Close();
+                    }
+                    else if (blackList.Contains(((IPEndPoint)client.RemoteEndPoint).Address.ToString()))
+                    {
+                        client.Close();
                     }
                     else
                     {
@@ -376,6 +384,7 @@ public class TcpCommunicator : PoolBase
                     {
                         Msg.Log(" 侦听用户异常!" + ex.ToString());
                     }
+                    BeginAccept();
                 }
             }
         }, null);
@@ -407,6 +416,10 @@ public class TcpCommunicator : PoolBase
                         {
                             BeginReceive(info);
                         }
+                    }
+                    else
+                    {
+                        info.client.Close();//对方已断开
                     }
                 }
                 catch (SocketException ex)
@@ -586,9 +599,12 @@ public class TcpCommunicator : PoolBase
             Msg.Log("服务器还未启动");
             return;
         }
-        foreach (var item in bindList.clientInfo)
+        lock (bindList.clientInfo)
         {
-            TcpSend(obj, item.client, eventInfo);
+            foreach (var item in bindList.clientInfo)
+            {
+                TcpSend(obj, item.client, eventInfo);
+            }
         }
     }
 

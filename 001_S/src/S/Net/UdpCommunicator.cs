@@ -169,7 +169,7 @@ public class UdpCommunicator : PoolBase
                 udpClient.EnableBroadcast = true;
                 break;
             }
-            catch
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.AddressAlreadyInUse || e.SocketErrorCode == SocketError.AccessDenied)
             {
                 uniquePort++;
             }
@@ -427,9 +427,9 @@ public class UdpCommunicator : PoolBase
                     }
 
                 }
-                catch (SocketException e)
+                catch (SocketException)
                 {
-                    udpClient.EndReceive(ReceiveCallBack, ref innerEndPoint);
+                    //EndReceive 已结束本次接收: finally 继续接收
                 }
                 finally
                 {
@@ -528,7 +528,7 @@ public class UdpCommunicator : PoolBase
         {
             //如果是自己给自己发包则立即确认
             NetDelegateEventManager.DelegateEventBase deBase = NetDelegateEventManager.FindDelegateEventBase(recallID);
-            deBase.selfActive = false;
+            if (deBase != null) deBase.selfActive = false;
         }
     }
 
