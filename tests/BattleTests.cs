@@ -204,4 +204,27 @@ public class BattleTests : IDisposable
         ToPortal(BattlePanelCtl.lastBattlePanel.team1.charaList[0]);
         Assert.Equal(15, NodePointCtl.ctlList.Count);
     }
+
+    [Fact]
+    public void AttackSpeedReadsBackAndBoxesArrowsAndPlacesFollowTheirArguments()
+    {
+        var chara = StartRun(false);
+        chara.info.atkSpeed = 2;
+        Assert.Equal(2, chara.info.atkSpeed, 3);
+
+        var effect = EffectCtl.Create(chara.transform, Vector3.zero, "EarlyWarning2");
+        Assert.NotNull(effect.AddAtkBoxEvent(new CharaCtl.AtkBoxEventParamsInfo("EarlyWarning"), chara));
+
+        var team2 = BattlePanelCtl.lastBattlePanel.team2;
+        var a = team2.CreateChara(chara.transform.position + new Vector3(3, 0, 0), "Slime", true);
+        var b = team2.CreateChara(chara.transform.position + new Vector3(-3, 0, 0), "Slime", true);
+        Assert.True(chara.BackRelativeLocalPosition(a).x > a.transform.localPosition.x);
+        StartTests.Run("frames 30");
+        float hpA = a.info.hp, hpB = b.info.hp;
+        chara.AddArrowCtlEvent("Dagger", a.shapeCollider.bounds.center, "", "FireBreak", 1);
+        chara.AddArrowCtlEvent("Dagger", b.shapeCollider.bounds.center, "", "FireBreak", 2);
+        StartTests.Run("frames 3");
+        Assert.True(hpA > a.info.hp, "no hit");
+        Assert.Equal(2 * (hpA - a.info.hp), hpB - b.info.hp, 2);
+    }
 }

@@ -56,6 +56,7 @@ public class ItemTests : IDisposable
         Place(chara, "WoodShield");
         StartTests.Run("key J", "frames 40");
         Assert.Equal(new[] { "SoldierArmor", "WoodShield" }, chara.equipList.ConvertAll(e => e.equipName));
+        Assert.Equal(chara.equipList, chara.ornamentList);
         Assert.Equal(2, chara.backpackCtl.equipList.Count);
         Assert.Equal(def, chara.info.def);
     }
@@ -153,6 +154,17 @@ public class ItemTests : IDisposable
         var item = ItemCtl.itemList.Find(i => i != null && i.itemName == itemName);
         chara.transform.position = item.transform.position;
         return item;
+    }
+
+    [Fact]
+    public void AChallengePickedUpStartsOnce()
+    {
+        var chara = StartRun();
+        OpenRoom(chara, MapNodeCtl.Type.Altar, "Altar");
+        MapNodeCtl.lastMapNode = MapNodeCtl.preMapNode; // as in a later room: the challenge calls its monsters there
+        Place(chara, "TimeLimitChallenge").PickUpByChara(chara, -1);
+        StartTests.Run("frames 2");
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<TaskLabelCtl>());
     }
 
     [Fact]

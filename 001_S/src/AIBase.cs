@@ -25,7 +25,7 @@ public class AIBase : CharaCallBase {
             recentTeammatesField = constructorType.GetField("_recentTeammates", fieldBindingFlags);
             aiControlField = constructorType.GetField("_aiControl", fieldBindingFlags);
             this.aiControl = aiControl;
-            this.enemy = charaCtl;
+            this.enemy = null;
         }
     }
 

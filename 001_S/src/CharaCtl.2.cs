@@ -168,7 +168,7 @@ public partial class CharaCtl : NetWorkBehavior
         float fRate = transform.localPosition.x < aimCharaCtl.transform.localPosition.x ? -1 : 1;
         Vector3 position = aimCharaCtl.transform.localPosition;
         float deltaDistance = this.shapeCollider.size.x * 0.5f + aimCharaCtl.shapeCollider.size.x * 0.5f + distance;
-        position.x = deltaDistance * fRate;
+        position.x = position.x - deltaDistance * fRate;
         return position;
     }
 
@@ -583,6 +583,7 @@ public partial class CharaCtl : NetWorkBehavior
             }
         }
         equipList[index].Remove(this);
+        ornamentList.Remove(equipList[index]);
 
         equipList.RemoveAt(index);
     }
@@ -777,6 +778,7 @@ public partial class CharaCtl : NetWorkBehavior
         pars.hitAir = hitAir;
         pars.overrideDmgState = overrideDmgState;
         pars.overrideDmgValue = overrideDmgValue;
+        pars.dmgRate = dmgRate;
 
         EventInfo eventInfo = GetAtkBoxEventInfo(pars);
 

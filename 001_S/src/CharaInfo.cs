@@ -256,7 +256,7 @@ public class CharaInfo : InfoBase
             }
             else
             {
-                atkSpeedAdd = (value - baseAtkSpeed) / atkSpeedRateCorrect - atkSpeedCorrect;
+                atkSpeedAdd = (value - atkSpeedCorrect) / atkSpeedRateCorrect - baseAtkSpeed;
             }
 		}
     }

@@ -159,10 +159,12 @@ public class EffectCtl : MonoScriptBase
 
     public ColliderCtl AddAniCollisionBoxEvent(CharaCtl bind, EventInfo collisionEvent, EventInfo timeEndEvent = null, float time = 0, Transform bindTrs = null)
     {
-        ColliderCtl collider = null;
+        // The box is made at once, inactive, and is placed and switched on by the animation event.
+        ColliderCtl collider = ColliderCtl.Create(Vector3.zero, Vector3.zero, collisionEvent, timeEndEvent, time, bindTrs);
+        collider.gameObject.SetActive(false);
         // Replaces aniPlayer's startEndEvent, so aniPlayer must have been loaded through
-        // loadAniPlayer. The outer event carries the tag, the hit and end events and the transform
-        // as params, and passes them on to the event it adds.
+        // loadAniPlayer. The outer event carries the tag, the hit and end events, the transform
+        // and the box as params, and passes them on to the event it adds.
         aniPlayer.startEndEvent = new EventInfo((_e) =>
         {
             aniPlayer.AddEvent(new EventInfo((e) =>
@@ -183,7 +185,9 @@ public class EffectCtl : MonoScriptBase
 
                 localPos = transform.ForLocalAddPosition(localPos);
 
-                boxCollider = ColliderCtl.Create(localPos, localSize, hitEvent, endEvent, time, trs);
+                ((BoxCollider)boxCollider.bindCollider).size = localSize;
+                boxCollider.transform.position = localPos;
+                boxCollider.gameObject.SetActive(true);
             }, _e.GetParams<string>(0), _e.GetParams<EventInfo>(1), _e.GetParams<EventInfo>(2), _e.GetParams<Transform>(3), _e.GetParams<ColliderCtl>(4)));
         }, string.Empty, collisionEvent.tag, collisionEvent, timeEndEvent, bindTrs, collider);
         return collider;

@@ -104,6 +104,7 @@ public class EffectLightCtl : MonoBehaviour
     public static EffectLightCtl Create(Vector3 position, Vector3 aimPosition,string lightName)
     {
         var lightObj = Game.Instantiate<EffectLightCtl>(Game.EObj(lightName));
+        lightObj.transform.position = position;
         // Setting angle here is the first access, so orgAngle is captured from the prefab's own
         // rotation.
         lightObj.angle = 360 - GameHelp.GetAngle(position, aimPosition);

@@ -138,7 +138,8 @@ public class ItemCtl : NetWorkBehavior
         else if (itemType == ItemType.Challenge)//挑战
         {
             Game.PlaySound("pickUp", "wav", transform.position, 1, 1);
-            if (itemBase.CallPickUp(new EventInfo((e) => { }, itemName, charaCtl, count, charaCtl.shapeCollider.bounds.center,this)))
+            // PickUpByChara has already called this item's own CallPickUp; a sold item has not.
+            if (itemBase == this.itemBase || itemBase.CallPickUp(new EventInfo((e) => { }, itemName, charaCtl, count, charaCtl.shapeCollider.bounds.center,this)))
             {
                 if (pickUpEvent != null)
                     pickUpEvent.Invoke(this, itemBase, index);
