@@ -226,5 +226,8 @@ public class BattleTests : IDisposable
         StartTests.Run("frames 3");
         Assert.True(hpA > a.info.hp, "no hit");
         Assert.Equal(2 * (hpA - a.info.hp), hpB - b.info.hp, 2);
+
+        chara.CreateLastEquip(ItemCtl.Create(chara.transform.position, "Coin"), chara.shieldEquip);
+        Assert.Same(chara.shieldEquip.itemBase, ItemCtl.itemList.FindLast(i => i != null).itemBase);
     }
 }

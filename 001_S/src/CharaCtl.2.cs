@@ -618,6 +618,7 @@ public partial class CharaCtl : NetWorkBehavior
     {
         equipInfo.Remove(this);
         var createCtl = ItemCtl.Create(itemCtl.collider.bounds.center, equipInfo.equipName);
+        createCtl.itemBase = equipInfo.itemBase;
     }
 
     public EquipInfo DressUpEquip(string equipName, int index)
