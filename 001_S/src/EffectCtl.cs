@@ -169,9 +169,6 @@ public class EffectCtl : MonoScriptBase
         {
             aniPlayer.AddEvent(new EventInfo((e) =>
             {
-                var hitEvent = e.GetParams<EventInfo>(0);
-                var endEvent = e.GetParams<EventInfo>(1);
-                var trs = e.GetParams<Transform>(2);
                 var boxCollider = e.GetParams<ColliderCtl>(3);
 
                 // Position and size come from the animation event's invoke params, which are

@@ -41,11 +41,24 @@ public class UIBindCtl : MonoScriptBase
         RenewAim(v3, Vector2.zero);
     }
 
+    private bool shown = true;
+
+    /// <summary>
+    /// Hides by switching its graphics off, not itself, so Update keeps running and shows them
+    /// again when the target returns. Acts only when the target's state changes.
+    /// </summary>
+    private void Show(bool active)
+    {
+        if (active == shown) return;
+        shown = active;
+        foreach (var graphic in GetComponentsInChildren<Graphic>()) graphic.enabled = active;
+    }
+
     public void Update()
     {
         if (bind != null)
         {
-            foreach (var graphic in GetComponentsInChildren<Graphic>()) graphic.enabled = this.bind.gameObject.activeSelf;
+            Show(this.bind.gameObject.activeSelf);
             if (this.bind.gameObject.activeSelf)
             {
                 var v3 = Vector3.zero;
@@ -66,7 +79,7 @@ public class UIBindCtl : MonoScriptBase
         }
         else if (bindTransform != null)
         {
-            foreach (var graphic in GetComponentsInChildren<Graphic>()) graphic.enabled = this.bindTransform.gameObject.activeSelf;
+            Show(this.bindTransform.gameObject.activeSelf);
             if (this.bindTransform.gameObject.activeSelf)
             {
                 RenewAim(this.bindTransform.position);
