@@ -18,9 +18,9 @@ namespace S.Item
             taskLabelCtl.rectTrs.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 200);
             EventInfo killEvent = new EventInfo(new MixedEvent((e) =>
             {
-                CharaCtl czo = e.GetInvokeParams<CharaCtl>(0);
+                CharaCtl createdChara = e.GetInvokeParams<CharaCtl>(0);
                 if (!active) return true;
-                czo.AddDeathEvent(new EventInfo(new GeneralEvent((_e) =>
+                createdChara.AddDeathEvent(new EventInfo(new GeneralEvent((_e) =>
                 {
                     if (!active) return;
                     TaskLabelCtl label = _e.GetParams<TaskLabelCtl>(0);
