@@ -64,11 +64,11 @@ namespace S.Skill
                             if (chara != aimCharaCtl && !aimCharaCtl.staticObj && !aimCharaCtl.charaTag.Contains("Trap"))
                             {
                                 find = true;
-                                var caobj2 = EffectCtl.Create(GameManager.objRoot, Vector3.zero, "ThunderEffect3");
-                                caobj2.transform.position = Pos;
-                                caobj2.transform.LookAt(aimCharaCtl.transform);
-                                caobj2.transform.Rotate(Vector3.up, -90);
-                                caobj2.sptAniCtl.onEndEvent = new EventInfo(delegate (EventInfo e)
+                                var chainEffectCtl = EffectCtl.Create(GameManager.objRoot, Vector3.zero, "ThunderEffect3");
+                                chainEffectCtl.transform.position = Pos;
+                                chainEffectCtl.transform.LookAt(aimCharaCtl.transform);
+                                chainEffectCtl.transform.Rotate(Vector3.up, -90);
+                                chainEffectCtl.sptAniCtl.onEndEvent = new EventInfo(delegate (EventInfo e)
                                 {
 
                                     if (aimCharaCtl != null)
@@ -83,8 +83,8 @@ namespace S.Skill
                                     }
 
                                 });
-                                caobj2.transform.localScale = new Vector3(res.magnitude * 2.6f, 1.5f, 1.5f);
-                                caobj2.OrderBind(chara.order);
+                                chainEffectCtl.transform.localScale = new Vector3(res.magnitude * 2.6f, 1.5f, 1.5f);
+                                chainEffectCtl.OrderBind(chara.order);
                             }
                         }
                     }
