@@ -23,14 +23,14 @@ namespace S.Item
 					Game.PlaySound("FlashLightBreak","wav",user.indicatorTrs.position,0.25f);
 					ColliderCtl.Create(user.indicatorTrs.position,2.5f,new EventInfo(_e =>
 					{
-						var charaCtl2 = _e.GetInvokeParams<CharaCtl>(3);
+						var target = _e.GetInvokeParams<CharaCtl>(3);
 						var position = _e.GetInvokeParams<Vector3>();
-						if (charaCtl2.info.team != user.info.team)
+						if (target.info.team != user.info.team)
 						{
-							charaCtl2.CreateNewF((charaCtl2.transform.position - charaCtl.transform.position).normalized * 12f, 0.8f, false, true);
+							target.CreateNewF((target.transform.position - charaCtl.transform.position).normalized * 12f, 0.8f, false, true);
 							return;
 						}
-						BuffCtl.Create(charaCtl2, "Shield", 3, 10000);
+						BuffCtl.Create(target, "Shield", 3, 10000);
 					}, ""), null, 0.1f, null);
 				}
 			},"",charaCtl));

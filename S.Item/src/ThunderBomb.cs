@@ -47,11 +47,11 @@ namespace S.Item
 									dmgStateInfo.hitSleepRateSelf = 0;
 									dmgStateInfo.onAtkEnd = new EventInfo(_e =>
 									{
-										var charaCtl2 = _e.GetInvokeParams<CharaCtl>(1);
+										var target = _e.GetInvokeParams<CharaCtl>(1);
 										_e.GetInvokeParams<Vector3>();
-										if (charaCtl2.info.team != user.info.team)
+										if (target.info.team != user.info.team)
 										{
-											BuffCtl.Create(charaCtl2, "Thunder", 3, 10);
+											BuffCtl.Create(target, "Thunder", 3, 10);
 										}
 									});
 									var	atkBoxCtl = charaCtl.AddAtkBoxEvent(overDownPos, new Vector3(0.5f, 100, 0.5f),dmgStateInfo);
