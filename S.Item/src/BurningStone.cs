@@ -32,8 +32,8 @@ namespace S.Item
 						var position = _e.GetInvokeParams<Vector3>();
 						var enemy = _e.GetInvokeParams<CharaCtl>(3);
 						BuffCtl.Create(enemy, "Burning", 1, 3);
-						var effectCtl2 = EffectCtl.Create(position, "ParSys/FireBreak");
-						effectCtl2.gameObject.AddComponent<AutoOrder>();
+						var effectCtl = EffectCtl.Create(position, "ParSys/FireBreak");
+						effectCtl.gameObject.AddComponent<AutoOrder>();
 					});
 					dmgStateInfo.onAtkEnd = new EventInfo(_e =>
 					{
