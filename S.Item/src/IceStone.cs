@@ -43,16 +43,16 @@ namespace S.Item
 							var arrowStateInfo = taskEvent.GetParams<CharaCtl.AtkBoxEventParamsInfo>();
 							var startPosition = taskEvent.GetParams<Vector3>(1);
 							var count = taskEvent.GetParams<int>(2);
-							var angle = startPosition;
-							angle = GameHelp.CenteringOnPositionRayToPoint(startPosition, GameHelp.Random(0,360), 2);
-							angle.y = 0;
+							var aimPoint = startPosition;
+							aimPoint = GameHelp.CenteringOnPositionRayToPoint(startPosition, GameHelp.Random(0,360), 2);
+							aimPoint.y = 0;
 							var aimed = false;
 							if (charaCtl != null && charaCtl.ai.enemy!=null)
 							{
 								var distance = charaCtl.ai.enemy.transform.position - charaCtl.transform.position;
 								if (distance.magnitude < 5)
 								{
-									angle = charaCtl.ai.enemy.shapeCollider.bounds.center;
+									aimPoint = charaCtl.ai.enemy.shapeCollider.bounds.center;
 									aimed = true;
 								}
 							}
@@ -62,7 +62,7 @@ namespace S.Item
 								{
 									if ((enemy.transform.position - startPosition).magnitude <= 5)
 									{
-										angle = enemy.shapeCollider.bounds.center;
+										aimPoint = enemy.shapeCollider.bounds.center;
 										break;
 									}
 								}
@@ -83,19 +83,19 @@ namespace S.Item
 							arrowCtl.onCollisionEvent = new EventInfo(collisionEvent =>
 							{
 								var hitPosition = collisionEvent.GetInvokeParams<Vector3>();
-								var can = collisionEvent.GetInvokeParams<CharaCtl>(3);
-								if (can == null || charaCtl == null)
+								var hitChara = collisionEvent.GetInvokeParams<CharaCtl>(3);
+								if (hitChara == null || charaCtl == null)
 									return;
-								if (can.info.team != charaCtl.info.team)
+								if (hitChara.info.team != charaCtl.info.team)
 								{
-									BuffCtl.Create(can, "Frozen", 2, 5);
+									BuffCtl.Create(hitChara, "Frozen", 2, 5);
 									var breakEffectCtl = EffectCtl.Create(hitPosition, "ParSys/IceBreak");
 									breakEffectCtl.transform.localScale *= 0.5f;
 									breakEffectCtl.gameObject.AddComponent<AutoOrder>();
 									Object.Destroy(collisionEvent.GetParams<ArrowCtl>().gameObject);
 								}
 							}, "", arrowCtl);
-							F.CreateF(arrowCtl.transform, (angle - startPosition).normalized * 10 * GameHelp.Random(1f, 1.5f), 1f, false);
+							F.CreateF(arrowCtl.transform, (aimPoint - startPosition).normalized * 10 * GameHelp.Random(1f, 1.5f), 1f, false);
 						},"",dmgStateInfo,position,charaCtl.faceRate),true);
 					}
 
