@@ -12,7 +12,7 @@ namespace S.Item
 
 		protected override void OnUse(EventInfo eventInfo)
 		{
-			var maxEnemyCount = (1 + (BattlePanelCtl.lastBattlePanel.team1.playerCount * 0.5f))*100;
+			var treasureValue = (1 + (BattlePanelCtl.lastBattlePanel.team1.playerCount * 0.5f))*100;
 
 			MapNodeCtl.lastMapNode.CreateChara(true);
 
@@ -24,18 +24,18 @@ namespace S.Item
 			{
 				var taskLabelCtl = e.GetInvokeParams<TaskLabelCtl>();
 				var labelTimer = e.GetParams<CDTimer>(0);
-				var result = e.GetParams<float>(1);
+				var timeLeft = e.GetParams<float>(1);
 
 				labelTimer.Renew();
-				taskLabelCtl.valueBar.rate = result / 30f;
+				taskLabelCtl.valueBar.rate = timeLeft / 30f;
 				if (labelTimer.canUse)
 				{
 					
-					result-=1;
-					e.SetParams(1, result);
-					taskLabelCtl.des.text = result.ToString();
+					timeLeft-=1;
+					e.SetParams(1, timeLeft);
+					taskLabelCtl.des.text = timeLeft.ToString();
 					labelTimer.Use();
-					if (result <= 0)
+					if (timeLeft <= 0)
 					{
 						MapNodeCtl.CreatePortal();
 						Object.Destroy(taskLabelCtl.gameObject);
@@ -54,7 +54,7 @@ namespace S.Item
 						Object.Destroy(taskLabelCtl.gameObject);
 					}
 				}
-			},"",cdTimer,timeLimit,maxEnemyCount));
+			},"",cdTimer,timeLimit,treasureValue));
 		}
 	}
 }
