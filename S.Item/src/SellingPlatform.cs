@@ -30,7 +30,7 @@ namespace S.Item
             CharaCtl charaCtl = eventInfo.GetParams<CharaCtl>(0);
             UnityEngine.Object.Destroy(numCtl.gameObject);
             itemCtl.ChosePickUpEnd(charaCtl, itemCtl.bindBase, 3);
-            if ((itemCtl.bindBase as DllCallBase).tag.Contains("Food"))
+            if (itemCtl.bindBase.tag.Contains("Food"))
             {
                 itemCtl.bindBase.CallPickUp(new EventInfo(new GeneralEvent((e) =>
                 {
