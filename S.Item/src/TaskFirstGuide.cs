@@ -52,8 +52,7 @@ namespace S.Item
                 if (e.GetParams<CharaCtl>(1).info.hpRate < 0.2f)
                 {
                     TaskLabelCtl tempTaskLabelCtl = e.GetParams<TaskLabelCtl>(2);
-                    var temp = e.GetParams<EventInfo>(0);
-                    BattlePanelCtl.lastBattlePanel.team2.createEventManager.RemoveEvent(temp);
+                    BattlePanelCtl.lastBattlePanel.team2.createEventManager.RemoveEvent(e.GetParams<EventInfo>(0));
                     Object.Destroy(tempTaskLabelCtl.gameObject);
                     complete = true;
                 }
