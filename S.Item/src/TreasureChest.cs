@@ -105,10 +105,10 @@ namespace S.Item
             F.CreateF(itemCtl.transform, v3, time, false);
         }
 
-        private void _AddTask(EventInfo _e)
+        private void _AddTask(EventInfo e)
         {
-            ItemCtl itemCtl = _e.GetParams<ItemCtl>(0);
-            string path = _e.GetParams<string>(1);
+            ItemCtl itemCtl = e.GetParams<ItemCtl>(0);
+            string path = e.GetParams<string>(1);
 
             Vector3 vec = GameHelp.GetFullAngleNormalizedV3() * GameHelp.Random(0.5f, 5);
             vec.y = GameHelp.Random(3, 6);
