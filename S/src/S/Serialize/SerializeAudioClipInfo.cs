@@ -76,8 +76,8 @@ namespace S.Serialize
 					maxValue=v;
 				}
 			}
-			float length2=maxValue-minValue;
-			float add=length2/254;			 
+			float range=maxValue-minValue;
+			float add=range/254;			 
 			for(int i=0;i<255;i++)
 			{
 				float value=minValue+add*i;
@@ -87,7 +87,7 @@ namespace S.Serialize
 			{	
 				// Each sample becomes floor((v - min) / range * 254), so the minimum maps to 0 and
 				// the maximum maps to 254, which fits in a byte.
-				int id=Mathf.FloorToInt((v-minValue)/length2*254);
+				int id=Mathf.FloorToInt((v-minValue)/range*254);
 				ids.Add((byte)id);
 			}
 		}
