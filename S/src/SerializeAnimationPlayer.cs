@@ -383,7 +383,7 @@ public class SerializeAnimationPlayer : MonoScriptBase
         tagClipLength = Mathf.Abs(lastStartTagTime - lastEndTagTime);
 
         //‚óèendÁí∞Â¢ÉÊßãÁØâ
-        var eventInfo2 = new EventInfo(new GeneralEvent((e) =>
+        var endEventInfo = new EventInfo(new GeneralEvent((e) =>
         {
             var self = e.GetParams<SerializeAnimationPlayer>(0, true);
             var ei = e.GetParams<EventInfo>(1, true);
@@ -394,7 +394,7 @@ public class SerializeAnimationPlayer : MonoScriptBase
             }
         }), endTag, this, eventInfo, this.preAniName);
 
-        this.AddEvent(eventInfo2);
+        this.AddEvent(endEventInfo);
 
         tagClipMode = true;
     }
@@ -505,7 +505,7 @@ public class SerializeAnimationPlayer : MonoScriptBase
         if (this.crossTime > length - timer)
             this.crossTime = length - timer;
 
-        this.crossList = this.preClip.CrossSampling(this.timer, clipInfo, (float)crossTime);
+        this.crossList = this.preClip.CrossSampling(this.timer, clipInfo, crossTime);
         crossTimer = 0f;
     }
 
@@ -654,8 +654,7 @@ public class SerializeAnimationPlayer : MonoScriptBase
             }
             else
             {
-                var t = transform;
-                F.CreateNewF(t,pos, aliveTime, false, false);
+                F.CreateNewF(transform,pos, aliveTime, false, false);
             }
         }
         else if(key == "fDel")
