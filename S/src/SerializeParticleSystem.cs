@@ -193,13 +193,13 @@ public class SerializeParticleSystem : MonoBehaviour
     public Mesh GetMesh()
     {
         var mesh = new Mesh();
-        Vector3[] vector3;
-        vector3 = new Vector3[4];
+        Vector3[] vertices;
+        vertices = new Vector3[4];
         float f = 0.5f;
-        vector3[0] = new Vector3(-f, f, 0);
-        vector3[1] = new Vector3(f, f, 0);
-        vector3[2] = new Vector3(f, -f, 0);
-        vector3[3] = new Vector3(-f, -f, 0);
+        vertices[0] = new Vector3(-f, f, 0);
+        vertices[1] = new Vector3(f, f, 0);
+        vertices[2] = new Vector3(f, -f, 0);
+        vertices[3] = new Vector3(-f, -f, 0);
         var triangles = new int[2 * 3];
         int m = 0;
         int o = 1;
@@ -211,16 +211,16 @@ public class SerializeParticleSystem : MonoBehaviour
             m += 3;
             o += 1;
         }
-        mesh.vertices = vector3;
+        mesh.vertices = vertices;
         mesh.triangles = triangles;
-        var vector2 = new Vector2[vector3.Length];
+        var uvs = new Vector2[vertices.Length];
 
-        for (var n = 0; n < vector2.Length; n++)
+        for (var n = 0; n < uvs.Length; n++)
         {
-            vector2[n] = new Vector2(vector3[n].x, vector3[n].z);
+            uvs[n] = new Vector2(vertices[n].x, vertices[n].z);
         }
-        mesh.uv = vector2;
-        var color = new Color[vector2.Length];
+        mesh.uv = uvs;
+        var color = new Color[uvs.Length];
         mesh.colors = color;
         return mesh;
     }
