@@ -353,8 +353,7 @@ public class PrefabResInfo : SerializeBase
 
                             if (fType.IsGenericType)
                             {
-                                var listType = SerializeHelp.CreateGeneric(typeof(List<>), eType);
-                                eList = (System.Collections.IList)listType;
+                                eList = (System.Collections.IList)SerializeHelp.CreateGeneric(typeof(List<>), eType);
 
                                 for (int j = 0; j < numTemp; j++)
                                 {
@@ -370,13 +369,13 @@ public class PrefabResInfo : SerializeBase
 
                     for (int i = 0; i < eList.Count; i++)
                     {
-                        var objList = eList[i];
+                        var item = eList[i];
 
                         if (isEType)
                         {
                             if (writeState)
                             {
-                                AddKeyInfo(new PrefabValueInfo(objList, eType));
+                                AddKeyInfo(new PrefabValueInfo(item, eType));
                                 eList[i] = null;
                             }
                             else
@@ -386,7 +385,7 @@ public class PrefabResInfo : SerializeBase
                         }
                         else
                         {
-                            GetFieldInfo(writeState, eType, objList);
+                            GetFieldInfo(writeState, eType, item);
                         }
                     }
 
@@ -469,8 +468,7 @@ public class PrefabResInfo : SerializeBase
 
                                     if (pType.IsGenericType)
                                     {
-                                        var listType = SerializeHelp.CreateGeneric(typeof(List<>), eType);
-                                        eList = (System.Collections.IList)listType;
+                                        eList = (System.Collections.IList)SerializeHelp.CreateGeneric(typeof(List<>), eType);
 
                                         for (int j = 0; j < numTemp; j++)
                                         {
@@ -486,13 +484,13 @@ public class PrefabResInfo : SerializeBase
 
                             for (int i = 0; i < eList.Count; i++)
                             {
-                                var objList = eList[i];
+                                var item = eList[i];
 
                                 if (isEType)
                                 {
                                     if (writeState)
                                     {
-                                        AddKeyInfo(new PrefabValueInfo(objList, eType));
+                                        AddKeyInfo(new PrefabValueInfo(item, eType));
                                         eList[i] = null;
                                     }
                                     else
@@ -502,7 +500,7 @@ public class PrefabResInfo : SerializeBase
                                 }
                                 else
                                 {
-                                    GetPropertyInfo(writeState, eType, objList);
+                                    GetPropertyInfo(writeState, eType, item);
                                 }
                             }
 
