@@ -46,8 +46,7 @@ namespace S.Serialize
 		}
 		public AnimationEvent NewAnimationEvent()
 		{
-			AnimationEvent aniEvent=new AnimationEvent(){stringParameter=stringParameter,time=time};
-			return aniEvent;
+			return new AnimationEvent(){stringParameter=stringParameter,time=time};
 		}		
 		
 	}

@@ -41,9 +41,8 @@ namespace S.Serialize
 		}
 		public BoneWeight NewBoneWeight()
 		{
-			BoneWeight bone=new BoneWeight(){boneIndex0=boneIndex0,boneIndex1=boneIndex1,boneIndex2=boneIndex2,boneIndex3=boneIndex3,
+			return new BoneWeight(){boneIndex0=boneIndex0,boneIndex1=boneIndex1,boneIndex2=boneIndex2,boneIndex3=boneIndex3,
 				weight0=weight0,weight1=weight1,weight2=weight2,weight3=weight3};
-			return bone;
 		}
 
 
