@@ -19,8 +19,7 @@ namespace S.Serialize
 		}
 		public T ReadValue<T>() where T : UnityEngine.Object
 		{
-			Object obj = SerializeHelp.GetResObject(path, typeName) as Object;
-			return obj as T;
+			return SerializeHelp.GetResObject(path, typeName) as T;
 		}
 	}
 }
