@@ -133,8 +133,8 @@ namespace S.Serialize
 		public bool EventCheck(float time, float speed)
 		{
 			bool eventExcute = false;
-			int length = events.Count;
-			for (int i = 0; i < length; i++)
+			int count = events.Count;
+			for (int i = 0; i < count; i++)
 			{
 				bool b = speed > 0 ? time >= events[i].time : time <= events[i].time;
 				if (b)
