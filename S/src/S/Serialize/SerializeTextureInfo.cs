@@ -52,10 +52,10 @@ namespace S.Serialize
 			}
 			if(spritesheet.Count>0)
 			{
-				foreach(SpriteMetaData data in spritesheet)
+				foreach(SpriteMetaData metaData in spritesheet)
 				{
-					Sprite spre=Sprite.Create(texture, data.rect, data.pivot, spritePixelsPerUnit,0, SpriteMeshType.Tight,data.border);
-					spre.name=data.name;
+					Sprite spre=Sprite.Create(texture, metaData.rect, metaData.pivot, spritePixelsPerUnit,0, SpriteMeshType.Tight,metaData.border);
+					spre.name=metaData.name;
 					aryRes.Add(spre);
 				}
 			}
