@@ -176,7 +176,7 @@ public partial class CharaCtl : NetWorkBehavior
     {
         aniPlayer.speed = -2;
         aniPlayer.Play("Dash");
-        aniPlayer.AddEvent(new EventInfo((m2_objs) =>
+        aniPlayer.AddEvent(new EventInfo((objs) =>
         {
             aimMove.Aim(orgPostion, true, true);
             aimMove.AddEvent(new EventInfo((_objs) =>
