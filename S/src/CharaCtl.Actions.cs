@@ -869,11 +869,11 @@ public partial class CharaCtl
         Vector3 offset = transform.position;
         List<RaycastHit> listHit = new List<RaycastHit>();
         Vector3 v3 = shapeCollider.bounds.size * 0.5f;
-        listHit.AddRange(Physics.RaycastAll(offset + Vector3.up * 1, Vector3.down, float.MaxValue, -5, QueryTriggerInteraction.Ignore)); //RayCast偏移
-        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(v3.x, 1, v3.z), Vector3.down, float.MaxValue, -5, QueryTriggerInteraction.Ignore)); //RayCast偏移
-        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(-v3.x, 1, v3.z), Vector3.down, float.MaxValue, -5, QueryTriggerInteraction.Ignore)); //RayCast偏移
-        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(-v3.x, 1, -v3.z), Vector3.down, float.MaxValue, -5, QueryTriggerInteraction.Ignore)); //RayCast偏移
-        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(v3.x, 1, -v3.z), Vector3.down, float.MaxValue, -5, QueryTriggerInteraction.Ignore)); //RayCast偏移
+        listHit.AddRange(Physics.RaycastAll(offset + Vector3.up * 1, Vector3.down, float.MaxValue, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)); //RayCast偏移
+        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(v3.x, 1, v3.z), Vector3.down, float.MaxValue, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)); //RayCast偏移
+        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(-v3.x, 1, v3.z), Vector3.down, float.MaxValue, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)); //RayCast偏移
+        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(-v3.x, 1, -v3.z), Vector3.down, float.MaxValue, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)); //RayCast偏移
+        listHit.AddRange(Physics.RaycastAll(offset + new Vector3(v3.x, 1, -v3.z), Vector3.down, float.MaxValue, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)); //RayCast偏移
         foreach (RaycastHit hit in listHit)
         {
             if (hit.collider != rigidCollider)
