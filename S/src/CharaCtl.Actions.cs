@@ -892,13 +892,13 @@ public partial class CharaCtl
         }
         lastGroundHeight = height;
         lastGroundState = ground;
-        ground = transform.position.y <= lastGroundHeight + 0.05f;
+        ground = transform.position.y <= lastGroundHeight + groundHeight;
     }
 
 
     public bool InAirHeight(float height)
     {
-        return transform.position.y >= lastGroundHeight + 0.05f + height;
+        return transform.position.y >= lastGroundHeight + groundHeight + height;
     }
 
 
