@@ -368,8 +368,7 @@ public partial class CharaCtl
         Vector3 pos = transform.localPosition;
         if (yZero)
             pos.y = 0;
-        Vector3 deltaV3 = aimPos - pos;
-        return deltaV3;
+        return aimPos - pos;
     }
 
     public Vector3 GetAtkDeltaVector(CharaCtl enemy, float distance)
