@@ -99,8 +99,6 @@ public class ArrowCtl : MonoBehaviour {
             transform.position = Vector3.LerpUnclamped(transform.position, aimPoint, aimSpeed * delta);
         }
 
-        Vector3 r = Vector3.zero;
-        
         positionAdd = transform.position - lastPosition;
         if(positionAdd != Vector3.zero) {
             float angle = GameHelp.GetWolrdAngle(transform.position, transform.position + positionAdd.normalized, "Z", false) + 90f;

@@ -383,7 +383,6 @@ public partial class CharaCtl
 
     public void CreateDamageNumCtl(Vector3 point, float damage, float rate = 1f, string tag = "")
     {
-        float value = damage / info.maxHp;
         SpriteNumCtl.Create(point, "-" + damage.ToString("f0"), tag);
     }
 
