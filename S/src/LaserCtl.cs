@@ -25,7 +25,7 @@ public class LaserCtl : MonoBehaviour
         if (endParCtl != null)
         {
             endParCtl.parSys.Stop();
-            GameManager.AddTask(1, new EventInfo(di, "", endParCtl));
+            GameManager.AddTask(1, new EventInfo(destroyEndParEvent, "", endParCtl));
         }
     }
     private void OnTriggerStay(Collider aimCollider)
@@ -105,7 +105,7 @@ public class LaserCtl : MonoBehaviour
         ctl.Renew();
         return ctl;
     }
-    static GeneralEvent di = new GeneralEvent(new Action<EventInfo>(e =>
+    static GeneralEvent destroyEndParEvent = new GeneralEvent(new Action<EventInfo>(e =>
     {
         EffectCtl effectCtl = e.GetParams<EffectCtl>(0);
         Destroy(effectCtl.gameObject);
