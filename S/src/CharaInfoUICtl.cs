@@ -84,8 +84,8 @@ public class CharaInfoUICtl : MonoScriptBase
                     {
                         // Bar width grows with max health. For maxHp 400 it is 400/4+50 = 150,
                         // clamped to 50..600, so a maxHp of 2200 or more gives 600.
-                        float value2 = Mathf.Clamp(_charaCtl.info.maxHp / 4 + 50, 50, 600);
-                        hpBindCtl.rectTrs.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, value2);
+                        float width = Mathf.Clamp(_charaCtl.info.maxHp / 4 + 50, 50, 600);
+                        hpBindCtl.rectTrs.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
                     }
                 }
 
