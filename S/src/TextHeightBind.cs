@@ -23,9 +23,9 @@ public class TextHeightBind : MonoBehaviour
     {
         if (this.text != null)
         {
-            var heightDic = this.text.preferredHeight;
+            var textHeight = this.text.preferredHeight;
 
-            rectTransfrom.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, topOffset ? -heightDic - height : 0, heightDic + height + height);
+            rectTransfrom.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, topOffset ? -textHeight - height : 0, textHeight + height + height);
         }
     }
 }
