@@ -44,8 +44,8 @@ public class BackpackUICtl : MonoBehaviour {
         }
     }
     
-    public static Color color1 = ColorHelp.ARGB(106, 0, 92, 219);
-    public static Color color2 = ColorHelp.ARGB(106, 61, 135, 23);
+    public static Color equipColor = ColorHelp.ARGB(106, 0, 92, 219);
+    public static Color itemColor = ColorHelp.ARGB(106, 61, 135, 23);
     public bool viewEquipState { get; private set; }
     void Awake() {
         msgCtl = transform.Find("Info").GetComponent<MsgFrameCtl>();
@@ -210,9 +210,9 @@ public class BackpackUICtl : MonoBehaviour {
 
     public void Update() {
         if (viewEquipState) {
-            topBg.color = Color.LerpUnclamped(topBg.color, color1, Time.deltaTime * 4f);
+            topBg.color = Color.LerpUnclamped(topBg.color, equipColor, Time.deltaTime * 4f);
         } else {
-            topBg.color = Color.LerpUnclamped(topBg.color, color2, Time.deltaTime * 4f);
+            topBg.color = Color.LerpUnclamped(topBg.color, itemColor, Time.deltaTime * 4f);
         }
     }
 

@@ -190,11 +190,11 @@ public class ItemUICtl : MonoBehaviour
             {
                 if(backPackCtl.viewEquipState)
                 {
-                    image.color = Color.LerpUnclamped(image.color, BackpackUICtl.color1, Time.deltaTime * 4);
+                    image.color = Color.LerpUnclamped(image.color, BackpackUICtl.equipColor, Time.deltaTime * 4);
                 }
                 else
                 {
-                    image.color = Color.LerpUnclamped(image.color, BackpackUICtl.color2, Time.deltaTime * 4);
+                    image.color = Color.LerpUnclamped(image.color, BackpackUICtl.itemColor, Time.deltaTime * 4);
                 }
             }
             else
