@@ -26,7 +26,7 @@ public class ScreenAdaptiveScale : MonoBehaviour {
             return;
         }
 
-        float orginalScale = ((float)contentWidth / contentHeight);
+        float orginalScale = (contentWidth / contentHeight);
         float realScale = ((float)Screen.width / Screen.height);
 
         if (float.IsNaN(realScale)) {
