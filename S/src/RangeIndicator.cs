@@ -212,8 +212,7 @@ public class RangeIndicator : MonoBehaviour {
         }
 
         float GetAlpha(bool IO) {
-            float res = (IO ? rangeIndicator.color.a : rangeIndicator.color.a * rangeIndicator.IORate) * .5f;
-            return res;
+            return (IO ? rangeIndicator.color.a : rangeIndicator.color.a * rangeIndicator.IORate) * .5f;
         }
     }
 }
