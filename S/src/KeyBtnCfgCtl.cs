@@ -45,8 +45,7 @@ public class KeyBtnCfgCtl : MonoBehaviour
 
     public static KeyBtnCfgCtl Create()
     {
-        KeyBtnCfgCtl kbcc = Game.Instantiate<KeyBtnCfgCtl>(Game.UIObj("KeyBtnCfg"));
-        return kbcc;
+        return Game.Instantiate<KeyBtnCfgCtl>(Game.UIObj("KeyBtnCfg"));
     }
 
     public static KeyBtnCfgCtl Create(KeyConfigPanelCtl.KeyInfo keyInfo)

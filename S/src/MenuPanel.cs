@@ -14,8 +14,7 @@ public class MenuPanel : PanelCtl {
 
     public static MenuPanel Create(PanelCtl parent = null, EventInfo eventInfo = null)
     {
-        MenuPanel menuPanel = PanelCtl.Create<MenuPanel>(parent, eventInfo);
-        return menuPanel;
+        return PanelCtl.Create<MenuPanel>(parent, eventInfo);
     }
 
     public void BackToTitle()
