@@ -16,8 +16,6 @@ public class InfoBase
         
         foreach (var fInfo in fs)
         {
-           var type = fInfo.GetType();
-
            fInfo.SetValue(this, fInfo.GetValue(info));
         }
     }
