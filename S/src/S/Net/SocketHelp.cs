@@ -58,7 +58,7 @@ namespace S.Net
             return str;
         }
 
-        public static string _0 ( string str, int length )
+        public static string PadWithZero ( string str, int length )
         {
             return ResizeStrForZero ( str, length );
         }
@@ -66,7 +66,7 @@ namespace S.Net
         /// <summary>
         /// Pads the text form of num, so -5 at length 3 becomes "0-5".
         /// </summary>
-        public static string _0 ( int num, int length )
+        public static string PadWithZero ( int num, int length )
         {
             return ResizeStrForZero ( num.ToString (), length );
         }
@@ -117,7 +117,7 @@ namespace S.Net
 
             for ( int i = 0 ; i < strList.Length ; i ++ )
             {
-                uIp += _0 ( strList [ i ], 3 );
+                uIp += PadWithZero ( strList [ i ], 3 );
             }
             uIp += endPoint.Port.ToString ();
 
