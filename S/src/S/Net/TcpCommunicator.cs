@@ -522,7 +522,7 @@ public class TcpCommunicator : PoolBase
         if (eventInfo != null)
             deCallID = SocketHelp.NewTimeStamp;
 
-        byte[] buff = SocketHelp.GetMsgByteArray(deCallID, 2, obj);
+        byte[] buff = SocketHelp.GetMsgByteArray(deCallID, (int)EUM.PublicObjectMsg, obj);
         int length = -1;
         try
         {
@@ -628,7 +628,7 @@ public class TcpCommunicator : PoolBase
         }
         if (client == null || !startingState)
             return;
-        byte[] buff = SocketHelp.GetMsgByteArray(recallID, 2, obj);
+        byte[] buff = SocketHelp.GetMsgByteArray(recallID, (int)EUM.PublicObjectMsg, obj);
         int length = -1;
         try
         {

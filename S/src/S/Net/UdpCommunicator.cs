@@ -506,7 +506,7 @@ public class UdpCommunicator : PoolBase
     {
         if (udpClient == null || !startingState)
             return;
-        byte[] msgBuffer = SocketHelp.GetMsgByteArray(recallID, 2, obj);
+        byte[] msgBuffer = SocketHelp.GetMsgByteArray(recallID, (int)EUM.PublicObjectMsg, obj);
         //会话缓冲
         BufferMsgPack bufferMsgPack = new BufferMsgPack(endPoint, msgBuffer);
         bufferMsgPack.obj = obj;
@@ -544,7 +544,7 @@ public class UdpCommunicator : PoolBase
     private void UdpMsgSend(long recallID, EUM eum, BufferMsgPack bmp)
     {
         bmp.msgEum = eum;
-        byte[] msgBuffer = SocketHelp.GetMsgByteArray(recallID, 3, new BufferMsgBase(bmp.timeStamp, eum));
+        byte[] msgBuffer = SocketHelp.GetMsgByteArray(recallID, (int)EUM.BufferMsgBase, new BufferMsgBase(bmp.timeStamp, eum));
         bmp.reSendType = BufferMsgPack.ReSendType.Msg;
         Send(recallID, bmp, msgBuffer);
     }
@@ -611,7 +611,7 @@ public class UdpCommunicator : PoolBase
             return;
         }
         bmp.reSendType = BufferMsgPack.ReSendType.Data;
-        byte[] buffer = SocketHelp.GetMsgByteArray(recallID, 5, new BufferMsgData(bmp.timeStamp, data));
+        byte[] buffer = SocketHelp.GetMsgByteArray(recallID, (int)EUM.BufferMsgData, new BufferMsgData(bmp.timeStamp, data));
         Send(recallID, bmp, buffer);
     }
     /// <summary>
