@@ -139,8 +139,6 @@ namespace S.Net
 
             public object Execute( params object[] objs)
             {
-                List<object> pars = new List<object>();
-                pars.AddRange(objs);
                 // The arguments are passed on unchanged to EventInfo.Invoke.
                 return eventInfo.Invoke(objs);
             }

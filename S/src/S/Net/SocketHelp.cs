@@ -207,12 +207,8 @@ namespace S.Net
 
         public static IPAddress [ ] GetLocalIPList ()
         {
-            System.Net.IPAddress [ ] IpList;
-
             //获取本地机器名  
-            IpList = Dns.GetHostAddresses ( System.Net.Dns.GetHostName () );
-
-            return IpList;
+            return Dns.GetHostAddresses ( System.Net.Dns.GetHostName () );
         }
 
 
@@ -541,8 +537,7 @@ namespace S.Net
                 // Parses the text on every read, so invalid text throws FormatException here.
                 IPAddress ip = IPAddress.Parse ( ipAddress );
 
-                IPEndPoint ipEndPoint = new IPEndPoint ( ip, port );
-                return ipEndPoint;
+                return new IPEndPoint ( ip, port );
             }
         }
 

@@ -317,8 +317,7 @@ public class TcpCommunicator : PoolBase
                             break;
                         }
                     }
-                    bool connected = info.client.Connected;
-                    if (!(connected))
+                    if (!info.client.Connected)
                     {
                         if (disconnectedEvent != null)
                         {
