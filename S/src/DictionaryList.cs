@@ -30,14 +30,14 @@ public class DictionaryList<Tkey, TValue> : IEnumerator, IEnumerable, IEnumerato
     bool IEnumerator.MoveNext()
     {
         index++;
-        var max = index < list.Count;
+        var inRange = index < list.Count;
         // Once past the end, the index returns to -1, so the next foreach over the same instance
         // starts again at the first entry without Reset.
         if (index > list.Count - 1)
         {
             index = -1;
         }
-        return max;
+        return inRange;
     }
 
     void IEnumerator.Reset()
@@ -64,7 +64,7 @@ public class DictionaryList<Tkey, TValue> : IEnumerator, IEnumerable, IEnumerato
             // key is appended at the end.
             if (dictionary.ContainsKey(key))
             {
-                list.Find(_list => _list.key.Equals(key)).value = value;
+                list.Find(entry => entry.key.Equals(key)).value = value;
             }
             else
             {
@@ -123,13 +123,13 @@ public class DictionaryList<Tkey, TValue> : IEnumerator, IEnumerable, IEnumerato
         dictionary.Remove(key);
         // The key must be present: a missing key makes FindIndex give -1, and RemoveAt then throws
         // after the dictionary removal has run.
-        var index = list.FindIndex(_list => _list.key.Equals(key));
+        var index = list.FindIndex(entry => entry.key.Equals(key));
         list.RemoveAt(index);
     }
     public void RemoveByValue(TValue value)
     {
         // Only the first entry with an equal value is removed, together with its key.
-        var index = list.FindIndex(_list => _list.value.Equals(value));
+        var index = list.FindIndex(entry => entry.value.Equals(value));
         if (index != -1)
         {
             dictionary.Remove(list[index].key);
