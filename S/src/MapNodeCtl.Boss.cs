@@ -47,7 +47,7 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler
     }
     public void CreateBoss()
     {
-        SwapScene(new EventInfo(____________e =>
+        SwapScene(new EventInfo(e =>
         {
             Invoke(new NetMethod(NetCreateBoss),
                 GameHelp.timeRanSeed,

@@ -412,7 +412,7 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler, IPointe
         GameManager.instance.cameraLockCtl.bindList.Clear();
 
         Game.PlaySound("TeleportationCircle", "wav", 0.15f, 1);
-        GameManager.AddTask(0.3f, new EventInfo(____e =>
+        GameManager.AddTask(0.3f, new EventInfo(e =>
         {
             GameManager.instance.cameraLockCtl.pos = new Vector3(0, 60f, -13.9f);
             GameManager.instance.cameraLockCtl.aimMove.Aim(GameManager.instance.cameraLockCtl.pos, true, true);
@@ -517,9 +517,9 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler, IPointe
         {
             pool_boss.Add("SkeletonGeneral", 10);
         }
-        pool_boss.GetRandom(maxPoint, new EventInfo(e_2 =>
+        pool_boss.GetRandom(maxPoint, new EventInfo(e =>
         {
-            string objName = e_2.GetInvokeParams<string>(0);
+            string objName = e.GetInvokeParams<string>(0);
             enemyStrList.Add(objName);
         }));
         return enemyStrList;
@@ -538,19 +538,19 @@ public partial class MapNodeCtl : NetWorkBehavior, IPointerClickHandler, IPointe
         if (GameHelp.RanRate(0.3f))
         {
             int count = GameHelp.Random(2, 5);
-            var info_1 = pool.GetRandom();
+            var info = pool.GetRandom();
             for (int i = 0; i < count; i++)
             {
-                if (maxPoint >= info_1.weight)
+                if (maxPoint >= info.weight)
                 {
-                    maxPoint -= info_1.weight;
-                    enemyStrList.Add(info_1.obj);
+                    maxPoint -= info.weight;
+                    enemyStrList.Add(info.obj);
                 }
             }
         }
-        pool.GetRandom(maxPoint, new EventInfo(e_2 =>
+        pool.GetRandom(maxPoint, new EventInfo(e =>
         {
-            string objName = e_2.GetInvokeParams<string>(0);
+            string objName = e.GetInvokeParams<string>(0);
             enemyStrList.Add(objName);
         }));
         return enemyStrList;
@@ -738,16 +738,16 @@ public partial class MapNodeCtl
         string name = info.Next<string>();
         bool lastChara = info.Next<bool>();
         Vector3 pos = info.Next<Vector3>();
-        int id_0 = info.Next<int>();
-        int id_1 = info.Next<int>();
-        int id_2 = info.Next<int>();
+        int charaID = info.Next<int>();
+        int aiID = info.Next<int>();
+        int aimMoveID = info.Next<int>();
 
         EnemyGroup enemyGroup = preMapNode.enemyGroupList[preMapNode.createCharaCount];
         var chara = BattlePanelCtl.lastBattlePanel.team2.CreateChara(pos, name);
-        NetWorkIDManager.SetIDObject(id_0, chara);
-        chara.ai.netID = chara.ai.netWorkID = id_1;
-        NetWorkIDManager.SetIDObject(id_1, chara.ai.constructorObj);
-        NetWorkIDManager.SetIDObject(id_2, chara.aimMove);
+        NetWorkIDManager.SetIDObject(charaID, chara);
+        chara.ai.netID = chara.ai.netWorkID = aiID;
+        NetWorkIDManager.SetIDObject(aiID, chara.ai.constructorObj);
+        NetWorkIDManager.SetIDObject(aimMoveID, chara.aimMove);
         var cir = EffectCtl.Create(chara.transform, Vector3.zero, "ParSys/SummonMagicCircle2");
         cir.transform.localScale = Vector3.one * chara.shapeCollider.transform.localScale.x * 1.6f;
         cir.transform.localScale = new Vector3(cir.transform.localScale.x, 1, cir.transform.localScale.x);
@@ -961,7 +961,7 @@ public partial class MapNodeCtl
 
         if (info.type == Type.Time)
         {
-            GameManager.AddTask(3, new EventInfo(_________e =>
+            GameManager.AddTask(3, new EventInfo(e =>
             {
                 CDTimer cdTimer = new CDTimer(1);
                 float maxTime = 60f;
