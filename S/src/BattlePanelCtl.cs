@@ -163,14 +163,14 @@ public class BattlePanelCtl : PanelCtl
         itemCtl.valueTag = valueTag;
         itemCtl.itemBase.info.SetFloat("Weight", value);
         itemCtl.itemBase.info.SetFloat("PoolID", 1);
-        itemCtl.aniPlayer.startEndEvent = new EventInfo(new GeneralEvent((___e) => {
+        itemCtl.aniPlayer.startEndEvent = new EventInfo(new GeneralEvent((e) => {
             itemCtl.aniPlayer.Play("Drop");
             itemCtl.aniPlayer.AddEvent(new EventInfo(new GeneralEvent((__e) => {
                 // The item arrives as event parameter 0, passed in when the event was added.
                 var item = __e.GetParams<ItemCtl>(0);
                 Game.PlaySound("Drop", "wav", item.transform.position, 0.3f, 1.2f);
                 EffectCtl.Create(item.transform.position, "ParSys/Dust");
-            }), "effect", ___e.GetParams<ItemCtl>(0)));
+            }), "effect", e.GetParams<ItemCtl>(0)));
         }), "", itemCtl);
     }
 
