@@ -626,8 +626,8 @@ public class GameManager : NetSeniorSender
                     LoadAssetBundle(Game.persistentDataPathUrl + "/" + keyInfo.path, resDic, keyInfo, eventInfo, new EventInfo((EventInfo e) =>
                     {
                         string objKey = typeof(TextAsset).FullName + "/" + path;
-                        TextAsset var = e.GetInvokeParams<TextAsset>(2);
-                        SerializeHelp.AddResObjForKey(objKey, var);
+                        TextAsset textAsset = e.GetInvokeParams<TextAsset>(2);
+                        SerializeHelp.AddResObjForKey(objKey, textAsset);
                     }));
                 }
                 else if (suffix == "shader")
@@ -654,8 +654,8 @@ public class GameManager : NetSeniorSender
                     LoadAssetBundle(Game.persistentDataPathUrl + "/" + keyInfo.path, resDic, keyInfo, eventInfo, new EventInfo((EventInfo e) =>
                     {
                         string objKey = typeof(AudioClip).FullName + "/" + path;
-                        AudioClip var = e.GetInvokeParams<AudioClip>(2);
-                        SerializeHelp.AddResObjForKey(objKey, var);
+                        AudioClip clip = e.GetInvokeParams<AudioClip>(2);
+                        SerializeHelp.AddResObjForKey(objKey, clip);
                     }));
                 }
                 else if (suffix == "fbx")
@@ -689,8 +689,8 @@ public class GameManager : NetSeniorSender
                     LoadAssetBundle(Game.persistentDataPathUrl + "/" + keyInfo.path, resDic, keyInfo, eventInfo, new EventInfo((EventInfo e) =>
                     {
                         string objKey = typeof(GameObject).FullName + "/" + path;
-                        GameObject var = e.GetInvokeParams<GameObject>(2);
-                        SerializeHelp.AddResObjForKey(objKey, var);
+                        GameObject prefab = e.GetInvokeParams<GameObject>(2);
+                        SerializeHelp.AddResObjForKey(objKey, prefab);
                     }));
                 }
                 else if (suffix == "info")
