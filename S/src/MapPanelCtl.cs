@@ -106,7 +106,7 @@ public class MapPanelCtl : PanelCtl
         var groupInfo = eventPool.GetRandom(true, true);
         if (groupInfo != null)
         {
-            var node = MapNodeCtl.Create(groupInfo.obj as MapNodeCtl.Info, eventNodeGroup);
+            var node = MapNodeCtl.Create(groupInfo.obj, eventNodeGroup);
             NetWorkIDManager.SetIDObject(info.Next<int>(), node);
         }
     }
@@ -330,7 +330,7 @@ public class MapPanelCtl : PanelCtl
             gameObject.SetActive(value);
             GameHelp.For(BattlePanelCtl.lastBattlePanel.team1.charaList, (chara, i) =>
             {
-                (chara as CharaCtl).actionLock = gameObject.activeSelf;
+                chara.actionLock = gameObject.activeSelf;
                 return true;
             });
         }
@@ -613,7 +613,7 @@ public class ObjectPool<T>
     }
     public ObjectPool<T> Clone()
     {
-        ObjectPool<T> instanceObj = new ObjectPool<T>()
+        return new ObjectPool<T>()
         {
             list = new List<ObjectInfo>(list),
             orgList = new List<ObjectInfo>(orgList),
@@ -622,7 +622,6 @@ public class ObjectPool<T>
             maxWeight = maxWeight,
             minWeight = minWeight
         };
-        return instanceObj;
     }
     public void Add(T obj, float weight = 1)
     {
