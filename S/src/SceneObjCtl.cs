@@ -27,7 +27,6 @@ public class SceneObjCtl : NetWorkBehavior
     public static SceneObjCtl Create(string objName)
     {
         GameObject go = Game.SceneObj("Object/" + objName);
-        SceneObjCtl objCtl = Game.Instantiate<SceneObjCtl>(go);
-        return objCtl;
+        return Game.Instantiate<SceneObjCtl>(go);
     }
 }
