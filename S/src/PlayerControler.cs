@@ -150,10 +150,10 @@ public class PlayerControler : NetWorkBehavior
         {
             return false;
         }
-        int state = keyList.FindIndex(keyState => keyState.keyEnum == key);
-        if (state != -1)
+        int index = keyList.FindIndex(keyState => keyState.keyEnum == key);
+        if (index != -1)
         {
-            var k = keyList[state];
+            var k = keyList[index];
             bool ret = k.downOnce;
             if (ret)
             {
